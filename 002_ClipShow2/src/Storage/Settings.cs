@@ -14,7 +14,7 @@ namespace ClipShow2.Storage
     [Serializable()]
     public class Settings
     {
-        private System.Collections.ArrayList _WHSExtensions;        
+        private string[] _WHSExtensions;        
         private SortOptions _mySortOptions = SortOptions.ByDateReverse;
         private bool _isTransparent = true;        
         private bool _useWHS = false;
@@ -26,10 +26,10 @@ namespace ClipShow2.Storage
         public Settings()
         {
             // Default video extensions; if Settings.xml has WHSExtensions, deserialization
-            // replaces or extends this list.
-            this._WHSExtensions = new System.Collections.ArrayList(new string[] 
+            // replaces this list.
+            this._WHSExtensions = new string[] 
             {".mp4",".m4a",".3gp",".3g2",".aac",".avi",".m2t",".m2ts",".mts",".wmv",
-                ".mov"});
+                ".mov"};
            
         }
 
@@ -161,7 +161,7 @@ namespace ClipShow2.Storage
         }
 
         [System.Xml.Serialization.XmlElement(Type = typeof(string))]
-        public System.Collections.ArrayList WHSExtensions
+        public string[] WHSExtensions
         {
             get { return _WHSExtensions; }
             set { _WHSExtensions = value; }

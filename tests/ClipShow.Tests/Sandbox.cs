@@ -1,0 +1,44 @@
+using System;
+using System.IO;
+using Xunit;
+
+// Every test works in the machine-wide settings folders the code itself uses, so none runs beside another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ClipShow.Tests
+{
+    /// <summary>Clears the settings folders of both add-ins before a test and gives it a scratch folder.</summary>
+    public abstract class Sandbox : IDisposable
+    {
+        protected static readonly string CommonData = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+        protected readonly string Scratch = Path.Combine(Path.GetTempPath(), "clipshow-tests-" + Guid.NewGuid().ToString("N"));
+
+        protected Sandbox()
+        {
+            Wipe(Path.Combine(CommonData, "clipShow Settings"));
+            Wipe(Path.Combine(CommonData, "clipShowV2"));
+            Directory.CreateDirectory(Scratch);
+        }
+
+        protected static void Wipe(string dir)
+        {
+            if (Directory.Exists(dir))
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        protected string WriteFile(string relativePath, string text)
+        {
+            string path = Path.Combine(Scratch, relativePath);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, text);
+            return path;
+        }
+
+        public virtual void Dispose()
+        {
+            Wipe(Scratch);
+        }
+    }
+}
