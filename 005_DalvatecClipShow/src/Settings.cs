@@ -15,7 +15,7 @@ namespace Dalvatec.ClipShow
         private bool _useVMCFullScreen = true;
         private bool _createAsx = false;
         private bool _indexRecordedTv = false;
-        private String[] _mediaTypes = new String[] { "*.wmv", "*.avi", "*.mov", "*.mp*", "*.mts", "*.m2ts", ".m2t" };
+        private String[] _mediaTypes = new String[] { "*.wmv", "*.avi", "*.mov", "*.mp*", "*.mts", "*.m2ts", "*.m2t" };
         private String[] _recordedTvTypes = new String[] { "*.dvr-ms", "*.wtv" };
         /// <summary>
         /// Initializes a new instance of the <see cref="Settings"/> class.

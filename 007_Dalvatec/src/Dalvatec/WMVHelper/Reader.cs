@@ -57,10 +57,7 @@ namespace Dalvatec.WMVHelper
         {
             ThumbnailPayloadItem localPL = new ThumbnailPayloadItem();
 
-            // Only the minutes and seconds parts of ItemTimeSpan count, so hours and days are
-            // dropped. "01:02:03" gives 2*60+3 = 123, not 3723.
-            localPL.StartFrame = (TimeSpan.Parse(siSource.ItemTimeSpan).Seconds +
-                (TimeSpan.Parse(siSource.ItemTimeSpan).Minutes * 60));
+            localPL.StartFrame = (int)TimeSpan.Parse(siSource.ItemTimeSpan).TotalSeconds;
             localPL.SourceMediaFilePath = mediaSource;
             localPL.ThumbnailTargetFilePath = siSource.ThumbnailUrl;
             localPL.Title = siSource.SnagName;

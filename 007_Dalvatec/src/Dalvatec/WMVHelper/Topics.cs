@@ -761,6 +761,10 @@ namespace Dalvatec.WMVHelper
                         // through to be kept.
                         int result = Convert.ToInt32(phrase);
                     }
+                    catch (OverflowException)
+                    {
+                        //An integer too long for Int32 is dropped too
+                    }
                     catch (FormatException)
                     {
                         //In form format exception

@@ -1,0 +1,80 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using Dalvatec.ClipShow;
+using Dalvatec.WMVHelper;
+using Xunit;
+
+namespace ClipShow.Tests
+{
+    public class ReaderTests : Sandbox
+    {
+        [Fact]
+        public void CrawlReadsEachKindOfFileAndQueuesItsThumbnail()
+        {
+            AsfFile.Write(Path.Combine(Scratch, "a.wmv"), "Beach day", null, "At the beach", 600000000UL);
+            AsfFile.Write(Path.Combine(Scratch, "show.dvr-ms"), "News", null, null, 18000000000UL,
+                "WM/SubTitleDescription", "Evening news", "WM/OriginalReleaseTime", "2007-03-04", "WM/MediaCredits", "Ann");
+            WriteFile("broken.dvr-ms", "not ASF");
+            WriteFile("clip.avi", "x");
+            WriteFile(Path.Combine("sub", "match.m2t"), "x");
+            Reader reader = new Reader();
+            List<string> events = new List<string>();
+            reader.ReaderAlert += (sender, e) => events.Add(e.ReaderEventText);
+
+            ArrayList items = reader.CrawlDirectory("home", Scratch, true);
+
+            Assert.Equal(new[] { "Crawling " + Path.Combine(Scratch, "sub"), "Exception logged while indexing '" + Path.Combine(Scratch, "broken.dvr-ms") + "'" }, events);
+            Assert.Equal(4, items.Count);
+            MediaMetaData m2t = (MediaMetaData)items[0], wmv = (MediaMetaData)items[1], avi = (MediaMetaData)items[2], dvr = (MediaMetaData)items[3];
+            Assert.Equal(new object[] { "match", -1 }, new object[] { m2t.Title, m2t.Duration });
+            Assert.Equal(new object[] { "Beach day", "", "At the beach", 60000 }, new object[] { wmv.Title, wmv.Author, wmv.Description, wmv.Duration });
+            Assert.Equal(new object[] { "clip", "clip", -1 }, new object[] { avi.Title, avi.Description, avi.Duration });
+            Assert.Equal(new object[] { "News", "Ann", "Evening news", 1800000, new DateTime(2007, 3, 4) },
+                new object[] { dvr.Title, dvr.Author, dvr.Description, dvr.Duration, dvr.CreationDateTime });
+
+            reader.PersistThumbnailWork();
+            ArrayList work = new Storage().GetThumbnailWork().ThumbNailPayload;
+            Assert.Equal(4, work.Count);
+            Assert.StartsWith(new Storage().GetThumbnailDir(), wmv.ThumbnailUrl);
+            Assert.EndsWith("_a.jpg", wmv.ThumbnailUrl);
+            Assert.Equal(wmv.ThumbnailUrl, ((ThumbnailPayloadItem)work[1]).ThumbnailTargetFilePath);
+            Assert.Equal(wmv.Url, ((ThumbnailPayloadItem)work[1]).SourceMediaFilePath);
+        }
+
+        [Fact]
+        public void SnagThumbnailStartsAtTheSnagsWholePosition()
+        {
+            Reader reader = new Reader();
+            reader.AddThumbNailJob("/v/a.wmv", new SnagItem { SnagName = "goal", ItemTimeSpan = "01:02:03", ThumbnailUrl = "/v/goal.jpg" });
+            reader.PersistThumbnailWork();
+            Assert.Equal(3723, ((ThumbnailPayloadItem)new Storage().GetThumbnailWork().ThumbNailPayload[0]).StartFrame);
+        }
+
+        [Fact]
+        public void ShortcutGivesTheFolderItPointsTo()
+        {
+            string target = Path.Combine(Scratch, "videos");
+            byte[] basePath = Encoding.Default.GetBytes(target + "\0");
+            MemoryStream link = new MemoryStream();
+            BinaryWriter w = new BinaryWriter(link);
+            w.Write(0x4C);
+            w.Write(new Guid("00021401-0000-0000-C000-000000000046").ToByteArray());
+            w.Write(0x3); // has an ID list and link info
+            w.Write(new byte[0x4C - 0x18]);
+            w.Write((ushort)2); w.Write((ushort)0); // an ID list of its terminator alone
+            w.Write(0x1C + 0x11 + basePath.Length + 1);
+            w.Write(0x1C); w.Write(1); // header size; volume ID and local base path
+            w.Write(0x1C); w.Write(0x2D); w.Write(0); w.Write(0x2D + basePath.Length);
+            w.Write(0x11); w.Write(3); w.Write(0); w.Write(0x10); w.Write((byte)0); // fixed disk, no label
+            w.Write(basePath); w.Write((byte)0); // empty common path suffix
+            w.Write(0); // no extra data
+            string lnk = Path.Combine(Scratch, "Videos.lnk");
+            File.WriteAllBytes(lnk, link.ToArray());
+
+            Assert.Equal(target, new Reader().GetShortCut(lnk));
+        }
+    }
+}
