@@ -56,7 +56,7 @@ namespace ClipShow2.LibraryManager
     /// </summary>
     public class Notifier
     {
-        const string LIB_FILE = "clipShowLibrary";
+        const string LIB_FILE = "Local";
 
         public event NotifierEventHandler NotifierAlert;
         public event NotifierExceptionHandler NotifierException;

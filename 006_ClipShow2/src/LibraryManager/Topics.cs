@@ -359,7 +359,7 @@ namespace ClipShow2.LibraryManager
                 if (source.Contains(phrase))
                 {
                     result.Add(phrase, 1);
-                    newSource = source.Replace(phrase, "");
+                    newSource = newSource.Replace(phrase, "");
                 }
             }
 
@@ -390,7 +390,7 @@ namespace ClipShow2.LibraryManager
                                 {
                                     result.Add(newWord, 1);
                                 }
-                                newSource = source.Replace(String.Format("{0} {1}", words[i - 1], words[i]), "");
+                                newSource = newSource.Replace(String.Format("{0} {1}", words[i - 1], words[i]), "");
                                 break;
                             }
                         }
@@ -417,7 +417,7 @@ namespace ClipShow2.LibraryManager
                                 {
                                     result.Add(newWord, 1);
                                 }
-                                newSource = source.Replace(String.Format("{0} {1}", words[i], words[i + 1]), "");
+                                newSource = newSource.Replace(String.Format("{0} {1}", words[i], words[i + 1]), "");
                                 break;
                             }
                         }

@@ -158,8 +158,8 @@ namespace ClipShow2.MediaFinder
             else
             {
                 // A local path like C:\Videos\a.mp4 becomes C__Videos_a.jpg in the thumbnail
-                // directory, because both '\' and ':' are replaced with '_'.
-                clip_src_dIR = Path.GetDirectoryName(metadata.Url).Replace(@"\", "_");
+                // directory, because '\', '/' and ':' are replaced with '_'.
+                clip_src_dIR = Path.GetDirectoryName(metadata.Url).Replace(@"\", "_").Replace("/", "_");
                 clip_thumbnail_name = string.Format(@"{0}\{1}_{2}.jpg",
                        StorageEngine.GetThumbnailDir(),
                        clip_src_dIR.Replace(":", "_"),
@@ -213,7 +213,7 @@ namespace ClipShow2.MediaFinder
             } //foreach
 
             ClipShowContent content = new ClipShowContent();
-            content.ContentSourceName = source.ContentSourceName;
+            content.ContentSourceType = source.ContentSourceType;
             // Only principal items go into the result. Their grouped clips are reached through
             // GroupItems.
             foreach (ClipShowMetadata item in groups.Values)
@@ -230,7 +230,7 @@ namespace ClipShow2.MediaFinder
 
 
             // If neither sort option matches, the order is whatever the dictionary enumerates.
-            if (StorageEngine.GetSettings().MediaSortOption.Equals(SortOptions.ByCreationDate))
+            if (StorageEngine.GetSettings().MediaSortOption.Equals(SortOptions.ByDateReverse))
             {
                 MediaByDateReverseComparer revCmp = new MediaByDateReverseComparer();
                 content.MediaItems.Sort(revCmp);
@@ -264,7 +264,7 @@ namespace ClipShow2.MediaFinder
                 CSearchCatalogManager catalogMgr = srchMgr.GetCatalog("SystemIndex");
                 CSearchQueryHelper queryMgr = catalogMgr.GetQueryHelper();
 
-                contentLibrary.ContentSourceName = string.Format("Search Term:{0}", searchStr);
+                contentLibrary.ContentSourceType = ContentSource.SearchResults;
                 queryMgr.QuerySelectColumns = WDS_SEARCH_COLUMNS;
                 // "kind:videos store:file" limits the results to video items stored as files. The
                 // user's text is prepended as the search term.
@@ -442,7 +442,7 @@ namespace ClipShow2.MediaFinder
                 CSearchCatalogManager catalogMgr = srchMgr.GetCatalog("SystemIndex");
                 CSearchQueryHelper queryMgr = catalogMgr.GetQueryHelper();
 
-                contentLibrary.ContentSourceName = contentSourceName;
+                contentLibrary.ContentSourceType = (ContentSource)Enum.Parse(typeof(ContentSource), contentSourceName);
                 queryMgr.QuerySelectColumns = WDS_SEARCH_COLUMNS;
                 // "*" matches every indexed video file, so this is the full-library counterpart of
                 // QueryWindowsSearchKeyword.
