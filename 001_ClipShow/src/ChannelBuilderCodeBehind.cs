@@ -60,6 +60,17 @@ namespace ClipShow
             AddCommandBarItems(cmdBar);
         }
 
+        /// <summary>
+        /// The media view offers every clip of every library to choose from.
+        /// </summary>
+        private void BuildMediaSelector(int viewType)
+        {
+            if (viewType == (int)TileViewTypes.MediaItems)
+            {
+                MediaLibraryItems.Options = PopulateMediaLibrary();
+            }
+        }
+
         private void BuildVideoChildren(Dalvatec.ClipShow.MediaMetaData sourceItem)
         {
             Dalvatec.WMVHelper.Topics topics = new Dalvatec.WMVHelper.Topics();
@@ -131,9 +142,9 @@ namespace ClipShow
             get
             {
                 Dalvatec.ClipShow.ClipCollection newChannel = new Dalvatec.ClipShow.ClipCollection();
-                // Infinite is set here, but CurrentChannel's setter replaces it with the stored
+                // All (whole clips) is set here, but CurrentChannel's setter replaces it with the stored
                 // default length.
-                newChannel.ClipLength = Dalvatec.ClipShow.MediaClipLengths.Infinite;
+                newChannel.ClipLength = Dalvatec.ClipShow.MediaClipLengths.All;
                 newChannel.Name = "Clip Name";
 
                 Dalvatec.ClipShow.ClipItem topic = new Dalvatec.ClipShow.ClipItem();
@@ -169,7 +180,7 @@ namespace ClipShow
             get
             {
                 Dalvatec.ClipShow.ClipCollection newChannel = new Dalvatec.ClipShow.ClipCollection();
-                newChannel.ClipLength = Dalvatec.ClipShow.MediaClipLengths.Infinite;
+                newChannel.ClipLength = Dalvatec.ClipShow.MediaClipLengths.All;
                 newChannel.Name = "Custom Channel";
 
                 Dalvatec.ClipShow.ClipItem topic = new Dalvatec.ClipShow.ClipItem();

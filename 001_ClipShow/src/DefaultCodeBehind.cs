@@ -231,7 +231,7 @@ namespace ClipShow {
                 ClipCollection cc = new ClipCollection();
                 // Tag-cloud reels always use ninety-second clips, unlike library tiles, which take
                 // the clip length from AppSettings.DefaultClipLength.
-                cc.ClipLength = MediaClipLengths.NinetySeconds;
+                cc.ClipLength = MediaClipLengths.Long;
                 cc.Name = ch.Name;
                 cc.Items.Add(ch);
                 MainCodeBehind codeBehind = new MainCodeBehind();

@@ -4,7 +4,7 @@ namespace ClipShow
     using System.Drawing.Imaging;
     using Microsoft.MediaCenter;
     using Microsoft.MediaCenter.UI;
-    using Dalvatec.ClipShow.Storage;
+    using Dalvatec.ClipShow;
 
     public class GraphicExplore : CoreUICodeBehind
     {
@@ -17,7 +17,7 @@ namespace ClipShow
         {
             // The library options must be built before they are indexed below. The list needs at
             // least fourteen entries, and entries 6 through 13 must cast to PreviewChannelItem.
-            this.BuildLibraryOptions(true);
+            this.BuildLibraryOptions(true, false);
             this.BuildMediaTopics(0);
             // Entry 10 supplies the featured thumbnail and also appears again in the child list.
             PreviewChannelItem itm = (PreviewChannelItem)this.MediaLibraryItems.Options[10];

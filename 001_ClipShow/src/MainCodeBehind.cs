@@ -29,6 +29,8 @@ namespace ClipShow
         private const Int32 NOTIFY_TIMER = 10000;
         private int _currentShowingVideoIndex;
         private TimeSpan _lastStartPosition;
+        private Choice _videoMetaData = new Choice();
+        private string _toplineStatus = "";
 
         public MainCodeBehind()
         {
@@ -51,6 +53,23 @@ namespace ClipShow
             cmdBar.Add(new CommandBarItem("Linked", "list videos that are linked to this one"));
             cmdBar.Add(new CommandBarItem("Stop", "end current clip show and close"));
             AddCommandBarItems(cmdBar);
+        }
+
+        /// <summary>
+        /// The clips of the show, as MediaMetaData, in play order.
+        /// </summary>
+        public Choice VideoMetaData
+        {
+            get { return _videoMetaData; }
+        }
+
+        /// <summary>
+        /// Status text shown on the page's top line.
+        /// </summary>
+        public string ToplineStatus
+        {
+            get { return _toplineStatus; }
+            set { _toplineStatus = value; }
         }
 
         public TimeSpan DebugInvoke

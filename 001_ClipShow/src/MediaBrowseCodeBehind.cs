@@ -4,6 +4,7 @@ namespace ClipShow
 
     using Dalvatec.ClipShow;
     using Dalvatec.WMVHelper;
+    using Microsoft.MediaCenter;
     using Microsoft.MediaCenter.Hosting;
     using Microsoft.MediaCenter.UI;
     using System;
@@ -464,7 +465,7 @@ namespace ClipShow
                  
                         ClipCollection playlistChannel = new ClipCollection();
                         // Linked playback plays whole clips instead of the default clip length.
-                        playlistChannel.ClipLength = MediaClipLengths.FullLength;
+                        playlistChannel.ClipLength = MediaClipLengths.All;
 
                         ArrayListDataSet channelOptions = new ArrayListDataSet();
                         channelOptions.Add(playlistChannel);

@@ -266,7 +266,7 @@ namespace ClipShow
 
                     csm.ContentSourceName = "my media";
                     csmDVR.ContentSourceName = "my recorded tv";
-                    string[] targetTypeMask = AppSettings.MediaTypes;
+                    string[] targetTypeMask = AppSettings.AllMediaTypes;
                     string windowsSearchStatement;
 
                     foreach (string targetType in targetTypeMask)
@@ -369,7 +369,7 @@ namespace ClipShow
                             // normal launch no extraction happens.
                             if (!System.IO.File.Exists(myClip.ThumbnailUrl))
                             {
-                                oHelper2.AddThumbNailJob(myClip.Url, myClip.ThumbnailUrl);
+                                oHelper2.AddThumbNailJob(myClip.Url, myClip.ThumbnailUrl, myClip.Title);
                                 queueThumbnails = true;
                             }
                         }

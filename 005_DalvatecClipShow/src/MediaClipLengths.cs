@@ -11,6 +11,8 @@ public enum MediaClipLengths
     All = 0,
     Short = 30000,
     Medium = 60000,
-    Long = 90000
+    Long = 90000,
+    ReallyLong = 120000,
+    NinetyMinutes = 5400000
 };
 }

@@ -442,7 +442,7 @@ namespace ClipShow2.MediaFinder
                 CSearchCatalogManager catalogMgr = srchMgr.GetCatalog("SystemIndex");
                 CSearchQueryHelper queryMgr = catalogMgr.GetQueryHelper();
 
-                contentLibrary.ContentSourceType = (ContentSource)Enum.Parse(typeof(ContentSource), contentSourceName);
+                contentLibrary.ContentSourceType = ContentSource.Local;
                 queryMgr.QuerySelectColumns = WDS_SEARCH_COLUMNS;
                 // "*" matches every indexed video file, so this is the full-library counterpart of
                 // QueryWindowsSearchKeyword.

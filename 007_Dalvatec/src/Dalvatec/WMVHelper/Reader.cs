@@ -90,7 +90,7 @@ namespace Dalvatec.WMVHelper
 
         }
 
-        public void BuildThumbnails(bool extractThumbnails)
+        public void BuildThumbnails(bool extractThumbnails = true)
         {
             // With an empty queue nothing happens: no count event is raised and the stored work is
             // left alone.
