@@ -7,7 +7,7 @@ using Xunit;
 
 namespace ClipShow.Tests
 {
-    /// <summary>Clears the settings folders of both add-ins before a test and gives it a scratch folder.</summary>
+    /// <summary>Clears the settings folders of both add-ins before and after a test and gives it a scratch folder.</summary>
     public abstract class Sandbox : IDisposable
     {
         protected static readonly string CommonData = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
@@ -38,6 +38,8 @@ namespace ClipShow.Tests
 
         public virtual void Dispose()
         {
+            Wipe(Path.Combine(CommonData, "clipShow Settings"));
+            Wipe(Path.Combine(CommonData, "clipShowV2"));
             Wipe(Scratch);
         }
     }
