@@ -707,7 +707,7 @@ namespace ClipShow
                         vTopic.Count = firstCollectionItem.Count;
                         vTopic.Keywords = firstCollectionItem.Keywords;
                         vTopic.MediaChannelUri = item.MediaSourceFilePath;
-                        vTopic.ThumbnailUrl = GetUniqueThumbnail(item);
+                        vTopic.Thumbnail = new Image(GetUniqueThumbnail(item));
                         vTopic.Name = item.Name;
                         playlists.Add(vTopic);
                     }
@@ -953,7 +953,8 @@ namespace ClipShow
         {
             _currentTileIndex = tileIndex;
             _currentFocusArea = FocusAreas.TimelineTiles;
-            _browseTiles = sourceTiles;
+            _browseTiles2 = new PreviewChannelItemList();
+            _browseTiles2.Source = (ArrayListDataSet)sourceTiles.Options;
             _updateStatusBar.Invoke();
         }
         public void InChosenPlaylistTileArea(int tileIndex, Choice sourceTiles)
@@ -982,7 +983,8 @@ namespace ClipShow
         {
             _currentTileIndex = tileIndex;
             _currentFocusArea = FocusAreas.TagTiles;
-            _browseTiles = sourceTiles;
+            _browseTiles2 = new PreviewChannelItemList();
+            _browseTiles2.Source = (ArrayListDataSet)sourceTiles.Options;
             _updateStatusBar.Invoke();
         }
         public void InTagTileArea2(int tileIndex, PreviewChannelItemList sourceTiles)

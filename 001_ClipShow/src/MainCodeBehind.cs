@@ -53,6 +53,7 @@ namespace ClipShow
             cmdBar.Add(new CommandBarItem("Linked", "list videos that are linked to this one"));
             cmdBar.Add(new CommandBarItem("Stop", "end current clip show and close"));
             AddCommandBarItems(cmdBar);
+            _myChannelSource.Options = new Dalvatec.ClipShow.Storage().GetMyCollections();
         }
 
         /// <summary>
@@ -250,13 +251,12 @@ namespace ClipShow
 
         private ArrayListDataSet BuildChannel(Dalvatec.ClipShow.ClipCollection sourceChannel, int channelItemIndex)
         {
-            Dalvatec.ClipShow.Storage st = new Dalvatec.ClipShow.Storage();
-            
             // Throws if channelItemIndex is outside sourceChannel.Items; ChangeChannel passes 0,
             // so a channel needs at least one topic.
             Dalvatec.ClipShow.ClipItem channelItem = (Dalvatec.ClipShow.ClipItem)sourceChannel.Items[channelItemIndex];
 
-            Dalvatec.ClipShow.ClipShowContent topics = st.GetMediaLibrary(sourceChannel.MediaSourceFilePath);
+            Dalvatec.ClipShow.ClipShowContent topics = new Dalvatec.ClipShow.ClipShowContent();
+            topics.MediaItems.AddRange(channelItem.MediaItems);
             return BuildChannel(channelItem.Keywords, topics);
 
         }

@@ -330,7 +330,7 @@ namespace ClipShow
                     playlistChannel.ClipLength = AppSettings.DefaultClipLength;
                   
                     playlistChannel.Name = item.SourceItem.Name;
-                    playlistChannel.Items.Add(item);
+                    playlistChannel.Items.Add(item.SourceItem);
                   
                     // create data source to use for viewing all items
                     ArrayListDataSet mmdOptions = new ArrayListDataSet();
@@ -520,7 +520,7 @@ namespace ClipShow
 
                     viewChannel.Name = item.SourceItem.Name;
 
-                    viewChannel.Items.Add(item);
+                    viewChannel.Items.Add(item.SourceItem);
                   
                     // The "All snags" tile collects snags from every video; any other tile uses
                     // only the first item's snags.
@@ -561,7 +561,7 @@ namespace ClipShow
                         viewChannel.ClipLength = AppSettings.DefaultClipLength;
 
                         viewChannel.Name = item.SourceItem.Name;
-                        viewChannel.Items.Add(item);
+                        viewChannel.Items.Add(item.SourceItem);
 
                         // special case when choice was all
                         if (item.SourceItem.Keywords.Equals("ALL"))

@@ -49,6 +49,7 @@ namespace ClipShow
 			buttonSource.Add(new CommandBarItem("End" , "end current playlist and close") );
 
 			this.AddCommandBarItems(buttonSource);
+			_myChannelSource.Options = new Storage().GetMyCollections();
 			}
 
 		/// <summary>
@@ -133,7 +134,7 @@ namespace ClipShow
 		public static ArrayListDataSet BuildChannelFromAll(ClipItem clipItem , Choice sourceLib)
 			{
 			ArrayListDataSet	newMediaList			= new ArrayListDataSet();
-			string				originalTitle			= clipItem.Name;
+			string				originalTitle			= clipItem.Keywords;
 
             foreach (ClipShowContent myCs in sourceLib.Options)                
 				{
@@ -279,9 +280,9 @@ namespace ClipShow
 		/// <returns></returns>
 		private ArrayListDataSet BuildChannel(ClipCollection sourceChannel , int channelItemIndex)
 			{
-			Storage			cs				= new Storage();		
 			ClipItem		cc				= (ClipItem) sourceChannel.Items[channelItemIndex];
-			ClipShowContent	cm				= cs.GetMediaLibrary(sourceChannel.MediaSourceFilePath);
+			ClipShowContent	cm				= new ClipShowContent();
+			cm.MediaItems.AddRange(cc.MediaItems);
 
 			return BuildChannel(cc.Keywords , cm);
 			}               
@@ -695,6 +696,15 @@ namespace ClipShow
 				
 				// attempt to load runtime overrride and only save it once.
 				_currentChannel.ClipLength = AppSettings.DefaultClipLength;
+
+				// Pages built from browse set only the channel: its first topic (if it has one) and
+				// the clips handed to the page are where topic changes start from.
+				_currentTopic = _currentChannel.Items.Count > 0 ? (ClipItem) _currentChannel.Items[0] : new ClipItem();
+				_currentLibrary = new ClipShowContent();
+				foreach (MediaListItem clip in VideoMetaData3)
+					{
+					_currentLibrary.MediaItems.Add(clip.SourceItem);
+					}
 				}
 			}
 
@@ -1104,25 +1114,27 @@ namespace ClipShow
 
 			int		dayIndex		=	2;
 			int		dayIndex2		=   2;
+			int		month			=	TL1.TimelineMonth;
+			int		month2			=	TL2.TimelineMonth;
 
 			// A month of 0 means the month is unknown. It sorts as January 1 of that year, just
 			// ahead of a real January, which sorts as the 2nd. For example, 2005/0 comes before
-			// 2005/1. The item's month is overwritten to 1 as well.
+			// 2005/1.
 			if (TL1.TimelineMonth == 0)
 				{
-				((PreviewChannelItem) x).TimelineMonth = 1;
+				month = 1;
 				dayIndex = 1;
 				}
             
 			if (TL2.TimelineMonth == 0)
 				{
-				((PreviewChannelItem) y).TimelineMonth = 1;
+				month2 = 1;
 				dayIndex2 = 1;
 				}
 
 			// The year must be between 1 and 9999, or the DateTime constructor throws.
-			DateTime	ItemTime0	=	new DateTime(TL1.TimelineYear , TL1.TimelineMonth , dayIndex);
-			DateTime	ItemTime1	=	new DateTime(TL2.TimelineYear , TL2.TimelineMonth , dayIndex2);
+			DateTime	ItemTime0	=	new DateTime(TL1.TimelineYear , month , dayIndex);
+			DateTime	ItemTime1	=	new DateTime(TL2.TimelineYear , month2 , dayIndex2);
 			return ItemTime0.CompareTo(ItemTime1);
 			}
 		}

@@ -20,11 +20,19 @@ namespace ClipShow.Tests
             Directory.CreateDirectory(Scratch);
         }
 
+        /// <summary>Pages start worker threads that may still create folders here, so a delete is tried again.</summary>
         protected static void Wipe(string dir)
         {
-            if (Directory.Exists(dir))
+            for (int attempt = 0; Directory.Exists(dir); attempt++)
             {
-                Directory.Delete(dir, true);
+                try
+                {
+                    Directory.Delete(dir, true);
+                }
+                catch (IOException) when (attempt < 20)
+                {
+                    System.Threading.Thread.Sleep(50);
+                }
             }
         }
 
