@@ -16,6 +16,8 @@ namespace ClipShow
         /// </summary>
         public ChannelTextBox()
         {
+            // The name typed into the page's text box names the channel.
+            TextBoxCompleted.Invoked += delegate { _mediaChannel.Name = TextBoxValue; };
         }
 
         /// <summary>

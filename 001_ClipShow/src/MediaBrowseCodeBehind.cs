@@ -32,7 +32,7 @@ namespace ClipShow
         private Choice _myChosenContentItems;
         private string _parentTitle = "";
         private string _playListMessage = "Playlist (0 items)";
-        private Command _changedPlaylist;
+        private Command _changedPlaylist = new Command();
         private bool _linkedPlaylistMode;
        
         #endregion
@@ -805,7 +805,6 @@ namespace ClipShow
         public void InitializeList()
         {
             CreatePlaylistMode = true;
-            _changedPlaylist = new Command();
             FillPlaceholder(new Image("resx://ClipShow/ClipShow.Resources/clipShow_glyph"));
             
         }
@@ -1185,8 +1184,6 @@ namespace ClipShow
             _playListMessage = String.Format("Playlist ({0})",
                 _myChosenContentItems.Options.Count);
 
-            // _changedPlaylist is only created in InitializeList, so this method expects the
-            // playlist build to have been started first.
             _changedPlaylist.Invoke();
         }
         #endregion

@@ -120,11 +120,11 @@ namespace Dalvatec.ClipShow
                 String result="";
                 if (_defaultLength.Equals(MediaClipLengths.Short) == true)
                 {
-                    result = "Medium (45 seconds)";
+                    result = "Medium (1 minute)";
                 }
                 if (_defaultLength.Equals(MediaClipLengths.Medium) == true)
                 {
-                    result = "Long (1 minute)";
+                    result = "Long (90 seconds)";
                 }
                 if (_defaultLength.Equals(MediaClipLengths.Long) == true)
                 {
