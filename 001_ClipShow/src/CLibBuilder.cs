@@ -168,8 +168,12 @@ namespace ClipShow
 			_progressPercentage = 0;
 			_timeRemaining = new TimeSpan(0, 0, 20);
 			_lml = list;
-			// The handler is added on every Launch, so a repeated launch on the same instance
-			// raises it more than once per item.
+			// A repeated launch on the same instance starts its counts and results afresh, with
+			// the handler added once.
+			_count = 0;
+			_itemCtr = 0;
+			_result = new ArrayList();
+			_wmvReader.ReaderAlert -= new Dalvatec.WMVHelper.ReaderEventHandler(wmvReader_ReaderAlert);
 			_wmvReader.ReaderAlert += new Dalvatec.WMVHelper.ReaderEventHandler(wmvReader_ReaderAlert);
 
 			// Work runs on a background thread so Launch returns at once; progress and completion
@@ -228,10 +232,13 @@ namespace ClipShow
 			foreach (ListMakerItem lmi in _lml)
 			{
 				WriteItem(lmi);
-				_itemCtr++;
-				// Progress is a fraction from 0 to 1; for example, 3 of 12 files gives 0.25.
-				_progressPercentage = (float)_itemCtr / (float)_count;
-				OnProgressUpdate(null, null);
+			}
+
+			// Nothing was chosen, so there is nothing to save.
+			if (_result.Count == 0)
+			{
+				OnCompletionEvent(null, null);
+				return;
 			}
 
 			//Persist meta data
@@ -242,8 +249,7 @@ namespace ClipShow
 			cl.Name = _lml.ListTitle;
 
 			Random r = new Random((int)DateTime.Now.Ticks);
-			// Picks a random clip as the collection thumbnail; with an empty result Next returns 0
-			// and the indexing below throws.
+			// Picks a random clip as the collection thumbnail.
 			int idx = r.Next(0, _result.Count);
 			 
 			Dalvatec.ClipShow.MediaMetaData mtd = (Dalvatec.ClipShow.MediaMetaData)_result[idx];
@@ -353,7 +359,10 @@ namespace ClipShow
 			else
 			{
 				_result.Add(_wmvReader.ReadMetaData(lmi.FileName));
-					
+				_itemCtr++;
+				// Progress is a fraction from 0 to 1; for example, 3 of 12 files gives 0.25.
+				_progressPercentage = (float)_itemCtr / (float)_count;
+				OnProgressUpdate(null, null);
 			}            
 		}
 

@@ -27,7 +27,7 @@ namespace ClipShow {
             cmdBar.Add(new CommandBarItem("All", "shuffle media in all playlists and start a clip show"));
             cmdBar.Add(new CommandBarItem("Select","select an available playlist or clip collection"));
             cmdBar.Add(new CommandBarItem("Custom","create a custom clip reel from current playlists"));
-			// The Tags command appears only when some library other than "my clips" has a
+			// The Tags command appears only when some library other than "my playlists" has a
 			// non-"ALL" keyword item with a positive count.
 			if (TagsExist) cmdBar.Add(new CommandBarItem("Tags","view media tags"));
             cmdBar.Add(new CommandBarItem("About", "about clipShow"));
@@ -36,7 +36,7 @@ namespace ClipShow {
 
         /// <summary>
         /// Every access builds a new MainCodeBehind and starts playback, so reading this property
-        /// has side effects. Where the selection comes from depends on the library name: "my clips"
+        /// has side effects. Where the selection comes from depends on the library name: "my playlists"
         /// loads a saved collection by URI, "my snags" plays bookmarked moments, and any other name
         /// filters the library by the tile's keywords.
         /// </summary>
@@ -47,7 +47,7 @@ namespace ClipShow {
                 ClipShowContent source = (ClipShowContent)MediaLibraries.Options[CurrentToplineIndex];
 
                 MainCodeBehind codeBehind = new MainCodeBehind();
-                if (source.ContentSourceName.Equals("my clips")) {
+                if (source.ContentSourceName.Equals("my playlists")) {
                     Storage _storage = new Storage();
                     ClipCollection cc = _storage.GetClipCollection(ch.MediaChannelUri);
                     // Assumes the stored collection has at least one item; an empty collection
@@ -130,7 +130,7 @@ namespace ClipShow {
             get {
                 long totalItems = 0;
 				foreach(ClipShowContent cl in MediaLibraries.Options) {
-					if(!cl.ContentSourceName.Equals("my clips")) {
+					if(!cl.ContentSourceName.Equals("my playlists")) {
 					foreach (ClipItem i in cl.KeywordItems) {
 						if (!i.Keywords.Equals("ALL")) {
 							totalItems += i.Count;
@@ -152,7 +152,7 @@ namespace ClipShow {
             long maxItems = 1;
             //get total item count for sizing keywords
 			foreach(ClipShowContent cl in MediaLibraries.Options) {
-					if(!cl.ContentSourceName.Equals("my clips")){
+					if(!cl.ContentSourceName.Equals("my playlists")){
 						foreach (ClipItem i in cl.KeywordItems) {
 							if (i.Keywords.Equals("ALL")) {
 								maxItems += i.Count;
@@ -162,7 +162,7 @@ namespace ClipShow {
 				}
 			//Loop through library options and combine tags.
 			foreach (ClipShowContent ci in MediaLibraries.Options) {
-				if(!ci.ContentSourceName.Equals("my clips")){
+				if(!ci.ContentSourceName.Equals("my playlists")){
 				foreach (ClipItem i in ci.KeywordItems) {
 					if (!i.Keywords.Equals("ALL")) {
 						bool isDupe = false;

@@ -3,12 +3,17 @@
 // opens would do through its markup (which is not rebuilt here).
 //
 //   MediaCenterHost clipshow            the ClipShow add-in: startup indexing, then the browse page
+//   MediaCenterHost listmaker TITLE PATH...   the list maker makes the files and folders given
+//                                       into the playlist and library TITLE
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Threading;
 using ClipShow;
 using Dalvatec.ClipShow;
 using Microsoft.MediaCenter.Hosting;
+using Microsoft.MediaCenter.ListMaker;
 using Microsoft.MediaCenter.UI;
 
 namespace MediaCenterHost
@@ -24,7 +29,12 @@ namespace MediaCenterHost
                 RunClipShow();
                 return 0;
             }
-            Console.Error.WriteLine("usage: MediaCenterHost clipshow");
+            if (part == "listmaker" && args.Length > 2)
+            {
+                RunListMaker(args[1], args.Skip(2));
+                return 0;
+            }
+            Console.Error.WriteLine("usage: MediaCenterHost clipshow | listmaker TITLE PATH...");
             return 2;
         }
 
@@ -75,6 +85,57 @@ namespace MediaCenterHost
                 browse.InToplineArea(i, browse.MediaFilters);
                 FilterBarItem filter = (FilterBarItem)browse.MediaFilters.Options[i];
                 Console.WriteLine("  {0}: {1}", filter.FilterName, browse.CurrentBrowseStatus);
+            }
+        }
+
+        /// <summary>A file, or a folder with what it holds, as the viewer picks it in the list maker.</summary>
+        private static ListMakerItem Pick(string path)
+        {
+            if (Directory.Exists(path))
+            {
+                ListMakerList children = new ListMakerList();
+                children.AddRange(Directory.GetFileSystemEntries(path).OrderBy(p => p).Select(Pick));
+                return new ListMakerItem { FileName = path, MediaTypes = MediaTypes.Folder, Children = children };
+            }
+            return new ListMakerItem { FileName = path, MediaTypes = MediaTypes.Video, ByteSize = new FileInfo(path).Length };
+        }
+
+        private static void RunListMaker(string title, IEnumerable<string> paths)
+        {
+            CLibBuilder app = new CLibBuilder();
+            app.Initialize(new Dictionary<string, object>(), new Dictionary<string, object>());
+            ListMakerList list = new ListMakerList { ListTitle = title };
+            foreach (string path in paths)
+            {
+                ListMakerItem item = Pick(Path.GetFullPath(path));
+                list.Add(item);
+                app.ItemAdded(item);
+            }
+            if (!app.CanProceed)
+            {
+                return;
+            }
+            ManualResetEvent completed = new ManualResetEvent(false);
+            app.ProgressChanged += delegate { Console.WriteLine("progress: {0:P0}", app.PercentComplete); };
+            app.Completed += delegate { completed.Set(); };
+            app.Launch(list);
+            completed.WaitOne();
+
+            Storage storage = new Storage();
+            string saved = Path.Combine(storage.GetPlaylistDir(), title + ".xml");
+            if (!File.Exists(saved))
+            {
+                Console.WriteLine("nothing saved");
+                return;
+            }
+            ClipCollection playlist = storage.GetClipCollection(saved);
+            Console.WriteLine("playlist '{0}':", playlist.Name);
+            foreach (ClipItem item in playlist.Items)
+            {
+                foreach (MediaMetaData clip in item.MediaItems)
+                {
+                    Console.WriteLine("  {0} ({1})", clip.Title, clip.Url);
+                }
             }
         }
     }
