@@ -67,6 +67,14 @@ namespace ClipShow.Tests
             Store.PersistMediaLibrary(library);
         }
 
+        /// <summary>A new browse page showing the view of the filter named.</summary>
+        protected static MediaBrowseCodeBehind BrowseTo(string filterName)
+        {
+            MediaBrowseCodeBehind page = new MediaBrowseCodeBehind();
+            page.BuildMediaByFilter(page.MediaFilters.Options.Cast<FilterBarItem>().Single(f => f.FilterName == filterName));
+            return page;
+        }
+
         /// <summary>What the add-in asked the host to play, in order.</summary>
         protected string[] Played()
         {

@@ -17,13 +17,6 @@ namespace ClipShow.Tests
             Store.PersistSettings(settings);
         }
 
-        private static MediaBrowseCodeBehind BrowseTo(string filterName)
-        {
-            MediaBrowseCodeBehind page = new MediaBrowseCodeBehind();
-            page.BuildMediaByFilter(page.MediaFilters.Options.Cast<FilterBarItem>().Single(f => f.FilterName == filterName));
-            return page;
-        }
-
         private static string[] Titles(MediaPlayCodeBehind page)
         {
             return page.VideoMetaData3.Cast<MediaListItem>().Select(i => i.SourceItem.Title).ToArray();

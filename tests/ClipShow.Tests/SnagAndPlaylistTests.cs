@@ -10,13 +10,6 @@ namespace ClipShow.Tests
 {
     public class SnagAndPlaylistTests : ClipShowLibrary
     {
-        private static MediaBrowseCodeBehind BrowseTo(string filterName)
-        {
-            MediaBrowseCodeBehind page = new MediaBrowseCodeBehind();
-            page.BuildMediaByFilter(page.MediaFilters.Options.Cast<FilterBarItem>().Single(f => f.FilterName == filterName));
-            return page;
-        }
-
         private static string[] Chosen(MediaBrowseCodeBehind page)
         {
             return page.ChosenMediaItems.Options.Cast<MediaMetaData>().Select(m => m.Title).ToArray();
