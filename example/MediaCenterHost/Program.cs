@@ -66,6 +66,10 @@ namespace MediaCenterHost
                 {
                     Console.WriteLine("status: " + startup.ReaderStatusText);
                 }
+                if (e.PropertyName == "CurrentThumbnail")
+                {
+                    Console.WriteLine("thumbnail: " + startup.CurrentThumbnail.Source);
+                }
             };
             startup.GoDefault.Invoked += delegate { goDefault.Set(); };
             startup.KickoffCrawl();
