@@ -12,7 +12,7 @@ namespace ClipShowShell {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class Resources {
+    internal partial class Resources {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
@@ -266,6 +266,16 @@ namespace ClipShowShell {
         internal static System.Drawing.Bitmap PlaylistAdd {
             get {
                 object obj = ResourceManager.GetObject("PlaylistAdd", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        internal static System.Drawing.Bitmap PlaylistYellowStar {
+            get {
+                object obj = ResourceManager.GetObject("PlaylistYellowStar", resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }

@@ -3,10 +3,13 @@
 // opens would do through its markup (which is not rebuilt here).
 //
 //   MediaCenterHost clipshow            the ClipShow add-in: startup indexing, then the browse page
+//   MediaCenterHost shell               the ClipShowShell add-in: library gathering, then its years and clips
 using System;
 using System.Collections.Generic;
 using System.Threading;
 using ClipShow;
+using ClipShow2.Storage;
+using ClipShowShell.Code;
 using Dalvatec.ClipShow;
 using Microsoft.MediaCenter.Hosting;
 using Microsoft.MediaCenter.UI;
@@ -24,7 +27,12 @@ namespace MediaCenterHost
                 RunClipShow();
                 return 0;
             }
-            Console.Error.WriteLine("usage: MediaCenterHost clipshow");
+            if (part == "shell")
+            {
+                RunShell();
+                return 0;
+            }
+            Console.Error.WriteLine("usage: MediaCenterHost clipshow|shell");
             return 2;
         }
 
@@ -40,6 +48,61 @@ namespace MediaCenterHost
             ManualResetEvent drained = new ManualResetEvent(false);
             Application.DeferredInvoke(delegate { drained.Set(); }, null);
             drained.WaitOne();
+        }
+
+        /// <summary>Runs a call of the page on the application thread and waits for it.</summary>
+        private static void OnApplicationThread(Action call)
+        {
+            ManualResetEvent done = new ManualResetEvent(false);
+            Application.DeferredInvoke(delegate { call(); done.Set(); }, null);
+            done.WaitOne();
+        }
+
+        private static void RunShell()
+        {
+            Start(new ClipShowShell.Gateway());
+            MarkupLoader loader = (MarkupLoader)PageSession.Current.CurrentPageProperties["Application"];
+
+            // The BrowserShellMain page, with the loader as its Application: it creates BrowserShell,
+            // which gathers the library, and shows the year bar once the timeline is built.
+            BrowserShell shell = null;
+            AutoResetEvent gathered = new AutoResetEvent(false), years = new AutoResetEvent(false), listed = new AutoResetEvent(false);
+            OnApplicationThread(delegate
+            {
+                shell = new BrowserShell();
+                shell.MediaGatheringStateChange.Invoked += delegate { if (shell.MediaGatheringComplete) gathered.Set(); };
+                shell.MediaFilterRefreshed.Invoked += delegate { years.Set(); };
+                shell.MediaListRefreshed.Invoked += delegate { listed.Set(); };
+            });
+            gathered.WaitOne();
+            years.WaitOne();
+            Console.WriteLine("{0} gathered the library; years:", loader.GetType().Name);
+
+            // A tile without a thumbnail gets a WPF title card, which does not run here: wait for Thumbs.
+            foreach (ClipShow2.MediaTypes.ClipShowMetadata gatheredClip in StorageEngine.GetMediaLibrary("Local").MediaItems)
+            {
+                while (!gatheredClip.IsThumbnailReady)
+                {
+                    Thread.Sleep(50);
+                }
+            }
+
+            // Focusing a year shows its clips.
+            for (int i = 0; i < shell.FilterList.Options.Count; i++)
+            {
+                MediaFilter year = (MediaFilter)shell.FilterList.Options[i];
+                shell.FilterList.ChosenIndex = i;
+                Console.WriteLine("{0}: {1}, {2}", year.Name, shell.MediaFilterCurrentDetail, shell.MediaFilterCurrentDescription);
+                OnApplicationThread(delegate { shell.ChangeViewByFilter(year); });
+                listed.WaitOne();
+                Console.WriteLine("  {0}", shell.CurrentPlayAllStr);
+                for (int j = 0; j < shell.MediaSelectionList.Count; j++)
+                {
+                    OnApplicationThread(delegate { shell.MediaSelectionIndex = j; });
+                    ClipShowShell.Code.MediaListItem clip = shell.MediaSelectionCurrent;
+                    Console.WriteLine("  {0}: {1}, {2:d}{3}{4}", shell.CurrentMediaCounterStr, clip.SourceItem.Title, clip.SourceItem.CreationDateTime, shell.MediaTimeLength, clip.SourceItem.IsGroupItem ? string.Format(" ({0} clips)", clip.SourceItem.GroupItems.Count) : "");
+                }
+            }
         }
 
         private static void RunClipShow()

@@ -68,7 +68,7 @@ namespace Microsoft.MediaCenter.Hosting
         }
     }
 
-    public class ApplicationContext
+    public partial class ApplicationContext
     {
         private readonly AddInHost _host;
 
@@ -83,7 +83,7 @@ namespace Microsoft.MediaCenter.Hosting
         }
     }
 
-    public class PageSession
+    public partial class PageSession
     {
         public PageSession()
         {

@@ -38,7 +38,7 @@ namespace Microsoft.MediaCenter
         Finished
     }
 
-    public class MediaCenterEnvironment
+    public partial class MediaCenterEnvironment
     {
         private readonly AddInHost _host;
         private readonly MediaExperience _experience;
@@ -54,10 +54,16 @@ namespace Microsoft.MediaCenter
             get { return _experience; }
         }
 
-        /// <summary>The viewer answers with the first button offered (OK, else Yes).</summary>
+        /// <summary>The viewer answers with NextDialogResult when it is set, else with the first button offered (OK, else Yes).</summary>
         public DialogResult Dialog(string text, string caption, DialogButtons buttons, int timeout, bool isModal)
         {
             _host.Note("Dialog '{0}': {1}", caption, text);
+            DialogResult? answer = NextDialogResult;
+            NextDialogResult = null;
+            if (answer.HasValue)
+            {
+                return answer.Value;
+            }
             if ((buttons & DialogButtons.Ok) != 0)
             {
                 return DialogResult.Ok;
@@ -69,6 +75,7 @@ namespace Microsoft.MediaCenter
         {
             _host.Note("PlayMedia {0} {1}", mediaType, media);
             _experience.Transport.Start();
+            _experience.Play(media as MediaCollection);
             return true;
         }
 
@@ -79,7 +86,7 @@ namespace Microsoft.MediaCenter
         }
     }
 
-    public class MediaExperience
+    public partial class MediaExperience
     {
         private readonly AddInHost _host;
         private readonly MediaTransport _transport;

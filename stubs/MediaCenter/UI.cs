@@ -121,7 +121,7 @@ namespace Microsoft.MediaCenter.UI
     }
 
     /// <summary>A list a page can show.</summary>
-    public class ArrayListDataSet : ArrayList
+    public partial class ArrayListDataSet : ArrayList
     {
     }
 
@@ -273,7 +273,7 @@ namespace Microsoft.MediaCenter.UI
     /// The application thread: calls handed to DeferredInvoke run there one after another, in the
     /// order they were handed in. IsApplicationThread is true on that thread only.
     /// </summary>
-    public static class Application
+    public static partial class Application
     {
         private static readonly BlockingCollection<Action> s_queue = new BlockingCollection<Action>();
         private static readonly Thread s_thread = StartThread();

@@ -62,7 +62,7 @@ namespace ClipShow.Tests
             Assert.Equal(new[] { "Birthday party", "Sand castle", "aquarium" }, Titles(library));
             ClipShowMetadata beach = (ClipShowMetadata)library.MediaItems[1];
             Assert.True(beach.IsGroupItem);
-            Assert.Equal("Swim", ((ClipShowMetadata)beach.GroupItems[0]).Title);
+            Assert.Equal(new[] { "Sand castle", "Swim" }, beach.GroupItems.Cast<ClipShowMetadata>().Select(m => m.Title));
             Assert.Equal(30000, beach.GroupDuration);
             Assert.Equal("building at the beach\n(2 similiar clips)", beach.Description);
 

@@ -17,7 +17,7 @@ namespace ClipShowShell.Code {
     /// month timeline and the playlist queue. Commands are fired to tell bound UI when each of
     /// these changes.
     /// </summary>
-    public class BrowserShell : ModelItem {
+    public partial class BrowserShell : ModelItem {
         /// <summary>
         /// Lists with more items than this are cached by year or month.
         /// </summary>
@@ -109,6 +109,8 @@ namespace ClipShowShell.Code {
 
         private Settings _shellSettings;
 
+        Notifier _resetAvailable;
+
         /// <summary>
         /// Starts a background media search straight away. Its results arrive through
         /// MediaAvailable_NotifierAlert as batches.
@@ -134,8 +136,8 @@ namespace ClipShowShell.Code {
         }
 
         /// <summary>
-        /// The notifier reports completion as an exception whose text is "Finish". Any other text
-        /// is an error: it is shown and the add-in closes.
+        /// Completion comes with the notifier's alert (InitializeListsFromSearch); a "Finish" text
+        /// marks it too. Any other text is an error: it is shown and the add-in closes.
         /// </summary>
         private void MediaAvailable_NotifierException(object sender, NotifierExceptionArgs e) {
             if (e.NotifierExceptionText.Equals("Finish")) {
@@ -154,15 +156,16 @@ namespace ClipShowShell.Code {
         }
 
         /// <summary>
-        /// Runs on the UI thread once for each batch the search reports. The batch is appended to
-        /// the current set, and the cached year and month lists are dropped because they may now be
-        /// incomplete. The timeline is built into a new dictionary on a worker thread and swapped
+        /// Runs on the UI thread with the library the search reports, which replaces the current
+        /// set and completes the gathering; the cached year and month lists are dropped because they
+        /// are now stale. The timeline is built into a new dictionary on a worker thread and swapped
         /// in by PostTimeline, so the live timeline is never half-filled.
         /// </summary>
         public void InitializeListsFromSearch(object Val) {
             NotifierEventArgs eventArgs = (NotifierEventArgs)Val;
 
             try {
+                _filteredMediaItems = new ClipShowContent();
                 _filteredMediaItems.MediaItems.AddRange(eventArgs.NotifierLibrary.MediaItems);
                 _mediaListCache.Clear();
                 
@@ -179,6 +182,33 @@ namespace ClipShowShell.Code {
                 Debug.WriteLine(ex.Message);
                 AddInHost.Current.MediaCenterEnvironment.Dialog(ex.Message, "Media Search", DialogButtons.Ok, 30000, true);
             }
+            _mediaSearchFinished = true;
+            _mediaGatheringCompleted.Invoke();
+        }
+
+        public void InitializeListsFromReset(object Val)
+        {
+            NotifierEventArgs temp = (NotifierEventArgs)Val;
+            _filteredMediaItems = temp.NotifierLibrary;
+            Dictionary<int, MediaTimeLineYear> timeline = new Dictionary<int, MediaTimeLineYear>();
+            // The timeline is grouped on a worker thread by PrepTimeline and handed back to
+            // PostTimeline on the UI thread. A fresh dictionary is passed each time so the one the
+            // UI already shows is not mutated while it is being read.
+            Application.DeferredInvokeOnWorkerThread(new DeferredHandler(PrepTimeline), new DeferredHandler(PostTimeline), timeline);
+            
+        }
+        public void InitializeLists(ClipShowContent source, string moreVideoContextUrl)
+        {
+            _filteredMediaItems = source;
+            // An empty URL is a normal launch and builds the year timeline. Any other value is a
+            // "more video" entry point that opens directly on items similar to that URL.
+            if (moreVideoContextUrl.Equals(""))
+            {
+                Dictionary<int, MediaTimeLineYear> timeline = new Dictionary<int, MediaTimeLineYear>();
+                Application.DeferredInvokeOnWorkerThread(new DeferredHandler(PrepTimeline), new DeferredHandler(PostTimeline), timeline);
+            }
+            else
+                MoreVideoHook(moreVideoContextUrl);
         }
 
         public void Initialize() {            
@@ -346,7 +376,7 @@ namespace ClipShowShell.Code {
             {
                 if (DateTime.Compare(media.CreationDateTime, startDate) >= 0)
                 {
-                    if (DateTime.Compare(media.CreationDateTime, endDate) <= 0)
+                    if (DateTime.Compare(media.CreationDateTime.Date, endDate) <= 0)
                         temp.Add(media);
                 }
             }
@@ -450,6 +480,25 @@ namespace ClipShowShell.Code {
         }
 
         /// <summary>
+        /// Wraps each metadata item in a MediaListItem so the list can be bound to the UI.
+        /// </summary>
+        internal static MediaList AddItems(ArrayListDataSet source)
+        {
+            MediaList temp = new MediaList();
+
+            ArrayListDataSet buff = new ArrayListDataSet();
+            foreach (ClipShowMetadata item in source)
+            {
+                MediaListItem registerItem = new MediaListItem();
+                registerItem.SourceItem = item;
+                buff.Add(registerItem);
+            }
+            temp.Source = buff;
+
+            return temp;
+        }
+
+        /// <summary>
         /// Counts clips by year and month. The first clip of a new year or month creates the entry;
         /// each later one calls IncrementMedia.
         /// </summary>
@@ -542,17 +591,17 @@ namespace ClipShowShell.Code {
         /// Any other option leaves the order unchanged.
         /// </summary>
         internal static void SortList(ArrayListDataSet source, SortOptions targetOption) {
-            if (targetOption.Equals(SortOptions.Descending)) {
+            if (targetOption.Equals(SortOptions.ByDateReverse)) {
                 MediaByDateReverseComparer comparer = new MediaByDateReverseComparer();
                 source.Sort(comparer);
             }
 
-            if (targetOption.Equals(SortOptions.Ascending)) {
+            if (targetOption.Equals(SortOptions.ByDate)) {
                 MediaByDateComparer comparer = new MediaByDateComparer();
                 source.Sort(comparer);
             }
 
-            if (targetOption.Equals(SortOptions.MetaTitleAZ)) {
+            if (targetOption.Equals(SortOptions.ByName)) {
                 MediaByNameComparer comparer = new MediaByNameComparer();
                 source.Sort(comparer);
             }
@@ -562,19 +611,19 @@ namespace ClipShowShell.Code {
         /// The title option sorts years newest first, the same as descending.
         /// </summary>
         internal static void SortFilterList(ArrayListDataSet source, SortOptions targetOption) {
-            if (targetOption.Equals(SortOptions.Descending))
+            if (targetOption.Equals(SortOptions.ByDateReverse))
             {
                 YearReverseComparer comparer = new YearReverseComparer();
                 source.Sort(comparer);
             }
 
-            if (targetOption.Equals(SortOptions.Ascending))
+            if (targetOption.Equals(SortOptions.ByDate))
             {
                 YearComparer comparer = new YearComparer();
                 source.Sort(comparer);
             }
 
-            if (targetOption.Equals(SortOptions.MetaTitleAZ)) {
+            if (targetOption.Equals(SortOptions.ByName)) {
                 YearReverseComparer comparer = new YearReverseComparer();
                 source.Sort(comparer);
             }
@@ -891,6 +940,45 @@ namespace ClipShowShell.Code {
             }
 
             _menuContextChange.Invoke();
+        }
+
+        /// <summary>
+        /// Entry point used by "more video". The URL is converted to a local path and matched
+        /// against the library by path. No match shows a dialog and closes the add-in, since there
+        /// is nothing to browse.
+        /// </summary>
+        public void MoreVideoHook(string sourceUrl)
+        {
+            Uri temp = new Uri(sourceUrl);
+            ClipShowMetadata item = new ClipShowMetadata();
+            foreach (ClipShowMetadata cSItem in _filteredMediaItems.MediaItems)
+            {
+                if (cSItem.Url.Equals(temp.LocalPath))
+                {
+                    item = cSItem;
+                    break;
+                }
+            }
+            if (item.Url != null)//We found this in our library
+            {
+                Topics indexer = new Topics();
+                string keywords = indexer.BuildSingleTopic(item);
+                // _currentFilter is set to a value that differs from filter1, so
+                // ChangeViewByFilter does not skip the search.
+                _currentFilter = new MediaFilter("All",FilterTypeEnum.All,"All");
+                MediaFilter filter1 = new MediaFilter(item.Title, FilterTypeEnum.Similar, keywords);
+
+                _appliedFilters.Add(filter1);
+                ChangeViewByFilter(filter1);
+            }
+            else
+            {
+                AddInHost.Current.MediaCenterEnvironment.Dialog(
+                    "Media item was not found in clipShow library",
+                    "More Video", DialogButtons.Ok, 30000, true);
+
+                AddInHost.Current.ApplicationContext.CloseApplication();
+            }
         }
 
         /// <summary>
@@ -1248,6 +1336,35 @@ namespace ClipShowShell.Code {
             }
             
             return playlist;
+        }
+
+        /// <summary>
+        /// ContinueOnError lets playback go on past items that fail to open.
+        /// </summary>
+        public void PlaySingleMediaItem(string sourceUrl)
+        {
+            try
+            {
+                MediaCollection episodes = new MediaCollection();
+                episodes.ContinueOnError = true;
+
+                MediaCollectionItem item = new MediaCollectionItem();
+                item.Media = sourceUrl;
+                item.PlaybackFlags = MediaItemPlaybackCapabilities.Mutable
+                | MediaItemPlaybackCapabilities.Seek
+                | MediaItemPlaybackCapabilities.PlayRate
+                | MediaItemPlaybackCapabilities.Download
+                | MediaItemPlaybackCapabilities.Pause;
+
+                episodes.Add(item);
+
+                AddInHost.Current.MediaCenterEnvironment.PlayMedia(MediaType.Video, episodes, false);
+                AddInHost.Current.MediaCenterEnvironment.MediaExperience.GoToFullScreen();
+            }
+            catch
+            {
+                Console.Write(String.Format("Playing '{0}'", sourceUrl));
+            }
         }
         
         public void PlayMediaCollection(MediaCollection source) {

@@ -9,7 +9,7 @@ namespace ClipShowShell.Code
         /// Default command covers all clip lengths with an empty name.
         /// </summary>
         private string _commandName = "";
-        private ClipShow2.MediaTypes.ClipLengths _commandLength = ClipLengths.All;
+        private ClipLengths _commandLength = ClipLengths.All;
 
         public CommandBarItem()
         {

@@ -3,7 +3,7 @@ using ClipShow2.MediaTypes;
 
 namespace ClipShowShell.Code
 {
-	public class MediaList : VirtualList
+	public partial class MediaList : VirtualList
 	{
 		private ArrayListDataSet _sourceList;
 

@@ -43,9 +43,10 @@ namespace ClipShowShell.Code
                     cm.IsTempThumbnail = false;
                     try
                     {
+                        // Bitmap.Save hands its path to GDI+ unmapped, so it gets this platform's separators.
                         ShellFile myfile = ShellFile.FromFilePath(cm.Url);
                         Bitmap img = myfile.Thumbnail.Bitmap;
-                        img.Save(cm.ThumbnailUrl);
+                        img.Save(cm.ThumbnailUrl.Replace('\\', Path.DirectorySeparatorChar));
                     }
                     catch (System.SystemException ex)
                     {
@@ -65,7 +66,7 @@ namespace ClipShowShell.Code
                             {
                                 ShellFile myfile = ShellFile.FromFilePath(cmg.Url);
                                 Bitmap img = myfile.Thumbnail.Bitmap;
-                                img.Save(cmg.ThumbnailUrl);
+                                img.Save(cmg.ThumbnailUrl.Replace('\\', Path.DirectorySeparatorChar));
                             }
                             catch (System.SystemException ex)
                             {

@@ -201,6 +201,11 @@ namespace ClipShow2.MediaFinder
                 {
                     //2nd or more occurance, principle MediaItem - designated as group item
                     ClipShowMetadata item_principle = groups[item.CreationDateTime.ToShortDateString()];
+                    // The group's clips are its GroupItems, so a copy of the principal clip comes first.
+                    if (!item_principle.IsGroupItem)
+                        item_principle.GroupItems.Add(new ClipShowMetadata { Url = item_principle.Url, Title = item_principle.Title, Author = item_principle.Author,
+                            Description = item_principle.Description, ParentalRating = item_principle.ParentalRating, Duration = item_principle.Duration,
+                            CreationDateTime = item_principle.CreationDateTime, ThumbnailUrl = item_principle.ThumbnailUrl, IsTempThumbnail = item_principle.IsTempThumbnail });
                     item_principle.IsGroupItem = true;
                     item_principle.GroupItemDescription = item.CreationDateTime.ToShortDateString();
                     // Clips with an unknown duration (-1) are not added to the group total.
@@ -220,9 +225,9 @@ namespace ClipShow2.MediaFinder
             {
                 if (item.IsGroupItem)
                 {
-                    // The count adds 1 so that the principal itself is included. For example, a
-                    // principal with 2 GroupItems shows "(3 similiar clips)".
-                    item.Description = string.Format("{0}\n({1} similiar clips)", item.Description, item.GroupItems.Count + 1);
+                    // GroupItems include the principal's copy. For example, a principal with 3
+                    // GroupItems shows "(3 similiar clips)".
+                    item.Description = string.Format("{0}\n({1} similiar clips)", item.Description, item.GroupItems.Count);
                 }
                 content.MediaItems.Add(item);
 
