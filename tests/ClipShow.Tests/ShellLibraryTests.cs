@@ -71,7 +71,7 @@ namespace ClipShow.Tests
             Assert.Equal(new[] { "Sand castle" }, Show(shell, Filter(shell, "Jul")));
             OnAppThread(() => shell.MediaSelectionIndex = 0);
             Assert.Equal("1 of 1 media items", shell.CurrentMediaCounterStr);
-            Assert.Equal("|1 minute", shell.MediaTimeLength);
+            Assert.Equal("|3 minutes", shell.MediaTimeLength);
 
             Await(shell.MediaFilterRefreshed, () => shell.ApplyFilter(Filter(shell, "back")));
             Assert.Equal("2010", ((MediaFilter)shell.FilterList.Chosen).Name);

@@ -26,8 +26,8 @@ namespace ClipShow.Tests
             Videos = Path.Combine(Scratch, "videos");
             Environment.SetEnvironmentVariable("SEARCH_INDEX_FOLDERS", Videos);
             Clip("beach/castle.wmv", "Sand castle", "building at the beach", new DateTime(2010, 7, 1, 10, 0, 0), 60);
-            Clip("beach/swim.wmv", "Swim", "cold water", new DateTime(2010, 7, 1, 15, 0, 0), 30);
-            Clip("party.wmv", "Birthday party", "cake for Ann", new DateTime(2011, 3, 5, 18, 0, 0), 90);
+            Clip("beach/swim.wmv", "Swim", "cold water", new DateTime(2010, 7, 1, 15, 0, 0), 150);
+            Clip("party.wmv", "Birthday party", "cake and candles", new DateTime(2011, 3, 5, 18, 0, 0), 90);
             Clip("eve.wmv", "New year", "fireworks at the beach", new DateTime(2010, 12, 31, 23, 0, 0), 600);
         }
 
@@ -46,6 +46,11 @@ namespace ClipShow.Tests
 
         protected static void OnAppThread(Action call)
         {
+            if (Application.IsApplicationThread)
+            {
+                call();
+                return;
+            }
             Exception failure = null;
             ManualResetEvent done = new ManualResetEvent(false);
             Application.DeferredInvoke(delegate

@@ -3,6 +3,7 @@ namespace ClipShowShell.Code {
     using System.Collections;
     using System.Collections.Generic;
     using System.Diagnostics;
+    using System.Linq;
     using System.Text;
     using ClipShow2.MediaFinder;
     using ClipShow2.MediaTypes;
@@ -360,7 +361,7 @@ namespace ClipShowShell.Code {
                     fullSearchParam = String.Format("{0} {1}", fullSearchParam, dateFilters);
                 }                    
 
-                targetMedia = SearchEngine.QueryWindowsSearchAll(fullSearchParam);
+                targetMedia = SearchEngine.QueryWindowsSearchKeyword(fullSearchParam);
             }
 
             return targetMedia;
@@ -474,7 +475,7 @@ namespace ClipShowShell.Code {
                 searchParamWork.AppendFormat(" {0}", dateFilters);
             }
 
-            ClipShowContent targetMedia = SearchEngine.QueryWindowsSearchAll(searchParamWork.ToString());
+            ClipShowContent targetMedia = SearchEngine.QueryWindowsSearchKeyword(searchParamWork.ToString());
 
             return targetMedia;
         }
@@ -525,8 +526,8 @@ namespace ClipShowShell.Code {
         }
 
         /// <summary>
-        /// Runs on the UI thread. The year bar is refreshed only while a year is the current
-        /// filter, and that year stays selected.
+        /// Runs on the UI thread. The year bar is rebuilt: while a year is the current filter, that
+        /// year stays selected; after a keyword or similar search it may offer "All" as well.
         /// </summary>
         protected internal void PostTimeline(object args) {
             _mediaTimeLines = (Dictionary<int, MediaTimeLineYear>)args;
@@ -535,6 +536,9 @@ namespace ClipShowShell.Code {
                 if (CurrentFilter.Type.Equals(FilterTypeEnum.Year)) {
                     this.PopulateYearTimeline(Convert.ToInt32(CurrentFilter.Value));
                 }   
+                else {
+                    this.PopulateYearTimeline(1800);
+                }
             }
         }
 
@@ -767,7 +771,7 @@ namespace ClipShowShell.Code {
                     String keyWork = "";
 
                     if (_currentFilter.Type.Equals(FilterTypeEnum.Month)) {
-                        MediaFilter yearVal = (MediaFilter)_appliedFilters[0];
+                        MediaFilter yearVal = _appliedFilters.Cast<MediaFilter>().First(f => f.Type.Equals(FilterTypeEnum.Year));
                         keyWork = String.Format("{0}:{1}", yearVal.Value, _currentFilter.Value);
                     }
 
@@ -922,6 +926,7 @@ namespace ClipShowShell.Code {
                     String searchParam = topicBuilder.BuildSingleTopic(source.SourceItem);
 
                     MediaFilter similarFilter = new MediaFilter(source.SourceItem.Title, FilterTypeEnum.Similar, searchParam);
+                    _mediaListCache.Clear();
                     _appliedFilters.Add(similarFilter);
                     this.ChangeViewByFilter(similarFilter);
                 }
@@ -1218,9 +1223,9 @@ namespace ClipShowShell.Code {
             if (!_currentFilter.Equals(FilterValue)) {
                 String cacheKey = "";
                 if (FilterValue.Type.Equals(FilterTypeEnum.Month)) {
-                    // Month keys use the value of the first applied filter as the year, the same
-                    // way PostFilter builds them.
-                    MediaFilter yearVal = (MediaFilter)_appliedFilters[0];
+                    // Month keys use the applied year filter as the year, the same way PostFilter
+                    // builds them.
+                    MediaFilter yearVal = _appliedFilters.Cast<MediaFilter>().First(f => f.Type.Equals(FilterTypeEnum.Year));
                     cacheKey = String.Format("{0}:{1}", yearVal.Value, FilterValue.Value);
                 }
 

@@ -1,0 +1,60 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using ClipShow2.Storage;
+using ClipShowShell.Code;
+using Microsoft.MediaCenter;
+using Microsoft.MediaCenter.Hosting;
+using Microsoft.MediaCenter.UI;
+using Xunit;
+
+namespace ClipShow.Tests
+{
+    public class ShellActionsTests : ShellSandbox
+    {
+        private static MediaCenterEnvironment Host
+        {
+            get { return AddInHost.Current.MediaCenterEnvironment; }
+        }
+
+        /// <summary>Selects the clip, opens its menu and picks the command; gives the commands offered.</summary>
+        private static string[] Menu(BrowserShell shell, string title, string command)
+        {
+            string[] offered = null;
+            int row = Array.IndexOf(Titles(shell), title);
+            OnAppThread(delegate
+            {
+                shell.MediaSelectionIndex = row;
+                shell.CheckMediaItemContext(shell.MediaSelectionCurrent);
+                ClipShowShell.Code.CommandBarItem[] items = shell.PopupMenuList.Options.Cast<ClipShowShell.Code.CommandBarItem>().ToArray();
+                offered = items.Select(c => c.CommandName).ToArray();
+                shell.ProcessContextMenuItem(items.Single(c => c.CommandName == command));
+            });
+            return offered;
+        }
+
+        [Fact]
+        public void KeywordSearchShowsOnlyMatchingClipsAndTheirYears()
+        {
+            BrowserShell shell = Gather();
+            shell.EditTextType = EditTextTypeEnum.Search;
+            Await(shell.MediaFilterRefreshed, () => shell.ProcessEditText("beach"));
+            Assert.Equal(new[] { "New year", "Sand castle" }, Titles(shell));
+            Assert.Equal(new[] { "2010" }, shell.FilterList.Options.Cast<MediaFilter>().Select(f => f.Name));
+            Assert.Equal("Media with search results of 'beach'", shell.CurrentFilterStr);
+        }
+
+        [Fact]
+        public void FindLikeMediaShowsSimilarClipsWithAllTheirYears()
+        {
+            Clip("games.wmv", "Party games", "in the garden", new DateTime(2009, 5, 2), 30);
+            BrowserShell shell = Gather();
+            Show(shell, Filter(shell, "2011"));
+            Await(shell.MediaFilterRefreshed, () => Menu(shell, "Birthday party", "Find like media"));
+            Assert.Equal(new[] { "Birthday party", "Party games" }, Titles(shell));
+            Assert.Equal(new[] { "All", "2011", "2009" }, shell.FilterList.Options.Cast<MediaFilter>().Select(f => f.Name));
+            Assert.Equal("Media like 'Birthday party' ", shell.CurrentFilterStr);
+        }
+    }
+}
