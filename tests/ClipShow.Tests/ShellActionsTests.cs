@@ -18,6 +18,14 @@ namespace ClipShow.Tests
             get { return AddInHost.Current.MediaCenterEnvironment; }
         }
 
+        /// <summary>What Media Center plays now: each item's file name, with its start and length for an excerpt.</summary>
+        private static string[] NowPlaying()
+        {
+            MediaCollection playing = new MediaCollection();
+            Host.MediaExperience.GetMediaCollection(playing);
+            return playing.Select(i => Path.GetFileName(i.Media) + (i.End == TimeSpan.Zero ? "" : " " + (i.End - i.Start).TotalSeconds + "s")).ToArray();
+        }
+
         /// <summary>Selects the clip, opens its menu and picks the command; gives the commands offered.</summary>
         private static string[] Menu(BrowserShell shell, string title, string command)
         {
@@ -55,6 +63,29 @@ namespace ClipShow.Tests
             Assert.Equal(new[] { "Birthday party", "Party games" }, Titles(shell));
             Assert.Equal(new[] { "All", "2011", "2009" }, shell.FilterList.Options.Cast<MediaFilter>().Select(f => f.Name));
             Assert.Equal("Media like 'Birthday party' ", shell.CurrentFilterStr);
+        }
+
+        [Fact]
+        public void ClipMenuWatchesQueuesKeepsMyPlaylistAndRegroups()
+        {
+            BrowserShell shell = Gather();
+            Show(shell, Filter(shell, "2010"));
+            Assert.Equal(new[] { "Watch videos", "Add to my playlist", "Find like media", "Break apart grouping", "Cancel" }, Menu(shell, "Sand castle", "Watch videos"));
+            Assert.Equal(new[] { "castle.wmv", "swim.wmv" }, NowPlaying());
+            Assert.Equal("Add to Now Playing", Menu(shell, "New year", "Add to Now Playing")[0]);
+            Assert.Equal(new[] { "castle.wmv", "swim.wmv", "eve.wmv" }, NowPlaying());
+
+            Menu(shell, "Sand castle", "Add to my playlist");
+            Assert.Equal("play list(3m)", shell.CurrentPlaylistAllStr);
+            Menu(shell, "Sand castle", "Remove from playlist");
+            Assert.Equal("play list", shell.CurrentPlaylistAllStr);
+
+            Menu(shell, "Sand castle", "Break apart grouping");
+            Assert.Equal(new[] { "New year", "Swim", "Sand castle" }, Titles(shell));
+            Assert.Equal(new[] { "Add to Now Playing", "Add to my playlist", "Find like media", "Group by date", "Cancel" }, Menu(shell, "Swim", "Group by date"));
+            Assert.Equal(new[] { "New year", "Swim" }, Titles(shell));
+            Assert.Equal(2, shell.MediaSelectionCurrent.SourceItem.GroupItems.Count);
+            Assert.Equal("|3 minutes", shell.MediaTimeLength);
         }
     }
 }
