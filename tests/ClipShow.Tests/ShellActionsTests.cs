@@ -42,6 +42,16 @@ namespace ClipShow.Tests
             return offered;
         }
 
+        /// <summary>Opens the play menu (the list or my playlist) and picks a length.</summary>
+        private static void Play(BrowserShell shell, bool playlist, string length)
+        {
+            OnAppThread(delegate
+            {
+                shell.PlayMenuOptions(playlist);
+                shell.ProcessDropdownMenuItem(shell.PopupMenuList.Options.Cast<ClipShowShell.Code.CommandBarItem>().Single(c => c.CommandName == length));
+            });
+        }
+
         [Fact]
         public void KeywordSearchShowsOnlyMatchingClipsAndTheirYears()
         {
@@ -86,6 +96,27 @@ namespace ClipShow.Tests
             Assert.Equal(new[] { "New year", "Swim" }, Titles(shell));
             Assert.Equal(2, shell.MediaSelectionCurrent.SourceItem.GroupItems.Count);
             Assert.Equal("|3 minutes", shell.MediaTimeLength);
+        }
+
+        [Fact]
+        public void ListAndMyPlaylistPlayInFullOrInClipsShuffledOrNot()
+        {
+            BrowserShell shell = Gather();
+            Show(shell, Filter(shell, "2010"));
+            Host.NextDialogResult = DialogResult.No;
+            Play(shell, false, "45 second clips");
+            Assert.Equal(new[] { "eve.wmv 45s", "castle.wmv 45s", "swim.wmv 45s" }, NowPlaying());
+
+            Play(shell, false, "2 minute clips");
+            Assert.Equal(new[] { "castle.wmv 120s", "eve.wmv 120s", "swim.wmv 120s" }, NowPlaying().OrderBy(s => s));
+            Assert.Contains("Dialog 'Playback options': Shuffle playback of selected media?", AddInHost.Current.Record);
+
+            Menu(shell, "Sand castle", "Add to my playlist");
+            Play(shell, true, "90 second clips");
+            Assert.Equal(new[] { "castle.wmv 90s", "swim.wmv 90s" }, NowPlaying());
+            Host.NextDialogResult = DialogResult.No;
+            Play(shell, true, "In its entirety");
+            Assert.Equal(new[] { "castle.wmv", "swim.wmv" }, NowPlaying());
         }
     }
 }
