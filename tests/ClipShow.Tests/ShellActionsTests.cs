@@ -118,5 +118,29 @@ namespace ClipShow.Tests
             Play(shell, true, "In its entirety");
             Assert.Equal(new[] { "castle.wmv", "swim.wmv" }, NowPlaying());
         }
+
+        [Fact]
+        public void MyPlaylistIsSavedAsAsxAndPlayed()
+        {
+            BrowserShell shell = Gather();
+            Show(shell, Filter(shell, "2010"));
+            Menu(shell, "New year", "Add to my playlist");
+            Await(shell.ShowEditTextBox, () => Play(shell, true, "In its entirety"));
+
+            string name = "best " + Guid.NewGuid().ToString("N");
+            string asx = Path.Combine(Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.MyPictures)), "Users", "Public", "Videos", "clipShow playlists", name + ".asx");
+            try
+            {
+                shell.EditTextType = EditTextTypeEnum.Playlist;
+                OnAppThread(() => shell.ProcessEditText(name));
+                Assert.Contains("<ref href=\"" + Path.Combine(Videos, "eve.wmv") + "\"/>", File.ReadAllText(asx));
+                Assert.Equal(new[] { "eve.wmv" }, NowPlaying());
+            }
+            finally
+            {
+                File.Delete(asx);
+                File.Delete(Path.ChangeExtension(asx, ".jpg"));
+            }
+        }
     }
 }
