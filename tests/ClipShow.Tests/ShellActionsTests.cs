@@ -142,5 +142,36 @@ namespace ClipShow.Tests
                 File.Delete(Path.ChangeExtension(asx, ".jpg"));
             }
         }
+
+        [Fact]
+        public void SavedSettingsRescanTheLibraryEvenBeforeAnyYearWasFound()
+        {
+            Environment.SetEnvironmentVariable("SEARCH_INDEX_FOLDERS", Path.Combine(Scratch, "empty"));
+            BrowserShell shell = null;
+            ManualResetEvent gathered = new ManualResetEvent(false);
+            OnAppThread(delegate
+            {
+                shell = new BrowserShell();
+                shell.MediaGatheringStateChange.Invoked += delegate { if (shell.MediaGatheringComplete) gathered.Set(); };
+            });
+            Assert.True(gathered.WaitOne(30000));
+
+            Environment.SetEnvironmentVariable("SEARCH_INDEX_FOLDERS", Videos);
+            Settings settings = shell.UISettings;
+            settings.MediaSortOption = SortOptions.ByDate;
+            settings.GroupAlikeClips = false;
+            settings.Transparent = false;
+            settings.IncludeWindowsHomeServer = true;
+            settings.IncludeHomegroup = true;
+            Await(shell.MediaFilterRefreshed, shell.SaveSettings);
+            WaitForThumbnails();
+
+            Settings saved = StorageEngine.GetSettings();
+            Assert.Equal(new object[] { SortOptions.ByDate, false, false, true, true }, new object[] { saved.MediaSortOption, saved.GroupAlikeClips, saved.Transparent, saved.IncludeWindowsHomeServer, saved.IncludeHomegroup });
+            Assert.Equal(new[] { "2010", "2011" }, shell.FilterList.Options.Cast<MediaFilter>().Select(f => f.Name));
+            Assert.Equal(new[] { "Sand castle", "Swim", "New year" }, Show(shell, Filter(shell, "2010")));
+            Assert.Equal(new Color(Colors.Black), shell.UIBackground);
+            Assert.DoesNotContain(AddInHost.Current.Record, line => line.StartsWith("Dialog"));
+        }
     }
 }

@@ -1286,7 +1286,7 @@ namespace ClipShowShell.Code {
 
             _workingQueue.Clear();
             MediaSelectionList.Clear();
-            FilterList.Options.Clear();
+            if (FilterList != null) FilterList.Options.Clear();
 
             _currentFilter = new MediaFilter();
 
