@@ -173,5 +173,22 @@ namespace ClipShow.Tests
             Assert.Equal(new Color(Colors.Black), shell.UIBackground);
             Assert.DoesNotContain(AddInHost.Current.Record, line => line.StartsWith("Dialog"));
         }
+
+        [Fact]
+        public void RandomThumbnailAndGroupTilesFlipThroughTheirClips()
+        {
+            BrowserShell shell = Gather();
+            Image random = new ThumbnailFind().RandomThumbnail;
+            Assert.True(File.Exists(random.Source.Substring("file://".Length)));
+
+            Show(shell, Filter(shell, "2010"));
+            OnAppThread(() => shell.MediaSelectionIndex = 1);
+            ClipShowShell.Code.MediaListItem beach = shell.MediaSelectionCurrent;
+            Await(shell.FlipThumbs, shell.InvokeFlipThumbs);
+            Assert.EndsWith("_swim.jpg", beach.FlipThumbnail.Source);
+            Assert.Equal("Swim", beach.SourceItem.Title);
+            Assert.Equal("|3 minutes", shell.MediaTimeLength);
+            Assert.EndsWith("_castle.jpg", beach.FlipThumbnail.Source);
+        }
     }
 }

@@ -70,9 +70,9 @@ namespace ClipShow2.MediaTypes
 		}
 		
 		/// <summary>
-		/// Every read moves to the next clip in the group and overwrites this item's Title,
-		/// Duration and Description, so repeated reads rotate the thumbnail shown. With 3 group
-		/// items the counter goes 1, 2, 0, 1, and so on.
+		/// Every read moves to the next clip in the group and overwrites this item's Title and
+		/// Description, so repeated reads rotate the thumbnail shown. With 3 group items the
+		/// counter goes 1, 2, 0, 1, and so on.
 		/// </summary>
 		[XmlIgnore()]
 		public Microsoft.MediaCenter.UI.Image GetGroupThumbnail
@@ -95,7 +95,6 @@ namespace ClipShow2.MediaTypes
 
 					string thumbUrl = BuildImagePath(m.ThumbnailUrl);
 					this.Title = m.Title;
-					this.Duration = m.Duration;
 					this.Description = string.Format("{0}\n({1} clips grouped by date)", m.Description, this.GroupItems.Count);
 					// The clip has no loadable thumbnail, so the group's own image is used, or
 					// else its "_temp.jpg" companion in the same folder.
