@@ -190,5 +190,16 @@ namespace ClipShow.Tests
             Assert.Equal("|3 minutes", shell.MediaTimeLength);
             Assert.EndsWith("_castle.jpg", beach.FlipThumbnail.Source);
         }
+
+        [Fact]
+        public void LengthsOverADayKeepTheirWholeHours()
+        {
+            Clip("marathon.wmv", "Marathon", "the whole race", new DateTime(2009, 5, 2), 25 * 3600);
+            BrowserShell shell = Gather();
+            Show(shell, Filter(shell, "2009"));
+            OnAppThread(() => shell.MediaSelectionIndex = 0);
+            Assert.Equal("play all(25h)", shell.CurrentPlayAllStr);
+            Assert.Equal("|1500 minutes", shell.MediaTimeLength);
+        }
     }
 }

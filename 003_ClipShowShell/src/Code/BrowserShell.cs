@@ -284,7 +284,7 @@ namespace ClipShowShell.Code {
         internal static String TimeLengthInd(TimeSpan source) {
             String lengthWork = "";
             
-            if (source.Hours.Equals(0))
+            if (((int)source.TotalHours).Equals(0))
             {
                 if (source.Minutes.Equals(0))
                 {
@@ -299,11 +299,11 @@ namespace ClipShowShell.Code {
             {
                 if (source.Minutes.Equals(0))
                 {
-                    lengthWork = (String.Format("({0}h)", source.Hours));
+                    lengthWork = (String.Format("({0}h)", (int)source.TotalHours));
                 }
                 else
                 {
-                    lengthWork = (String.Format("({0}h{1}m)", source.Hours, source.Minutes));
+                    lengthWork = (String.Format("({0}h{1}m)", (int)source.TotalHours, source.Minutes));
                 }                
             }
 
@@ -2091,7 +2091,7 @@ namespace ClipShowShell.Code {
                         timeDuration = TimeSpan.FromMilliseconds(source.Duration);
                     }
 
-                    if (timeDuration.Hours.Equals(0))
+                    if (((int)timeDuration.TotalHours).Equals(0))
                     {
                         lengthWork = timeDuration.Minutes.ToString();
                         if (timeDuration.Minutes.Equals(0)) {
@@ -2106,7 +2106,7 @@ namespace ClipShowShell.Code {
                     }
                     else
                     {
-                        lengthWork = ((timeDuration.Hours * 60) + timeDuration.Minutes).ToString();
+                        lengthWork = ((int)timeDuration.TotalMinutes).ToString();
                     }                            
 
                     String lengthStr = String.Format("|{0} {1}", lengthWork, lengthSegment);
