@@ -3,6 +3,7 @@ namespace ClipShowShell.Code {
     using System.Collections;
     using System.Collections.Generic;
     using System.Diagnostics;
+    using System.Linq;
     using System.Text;
     using ClipShow2.MediaFinder;
     using ClipShow2.MediaTypes;
@@ -17,7 +18,7 @@ namespace ClipShowShell.Code {
     /// month timeline and the playlist queue. Commands are fired to tell bound UI when each of
     /// these changes.
     /// </summary>
-    public class BrowserShell : ModelItem {
+    public partial class BrowserShell : ModelItem {
         /// <summary>
         /// Lists with more items than this are cached by year or month.
         /// </summary>
@@ -109,6 +110,8 @@ namespace ClipShowShell.Code {
 
         private Settings _shellSettings;
 
+        Notifier _resetAvailable;
+
         /// <summary>
         /// Starts a background media search straight away. Its results arrive through
         /// MediaAvailable_NotifierAlert as batches.
@@ -134,8 +137,8 @@ namespace ClipShowShell.Code {
         }
 
         /// <summary>
-        /// The notifier reports completion as an exception whose text is "Finish". Any other text
-        /// is an error: it is shown and the add-in closes.
+        /// Completion comes with the notifier's alert (InitializeListsFromSearch); a "Finish" text
+        /// marks it too. Any other text is an error: it is shown and the add-in closes.
         /// </summary>
         private void MediaAvailable_NotifierException(object sender, NotifierExceptionArgs e) {
             if (e.NotifierExceptionText.Equals("Finish")) {
@@ -154,15 +157,16 @@ namespace ClipShowShell.Code {
         }
 
         /// <summary>
-        /// Runs on the UI thread once for each batch the search reports. The batch is appended to
-        /// the current set, and the cached year and month lists are dropped because they may now be
-        /// incomplete. The timeline is built into a new dictionary on a worker thread and swapped
+        /// Runs on the UI thread with the library the search reports, which replaces the current
+        /// set and completes the gathering; the cached year and month lists are dropped because they
+        /// are now stale. The timeline is built into a new dictionary on a worker thread and swapped
         /// in by PostTimeline, so the live timeline is never half-filled.
         /// </summary>
         public void InitializeListsFromSearch(object Val) {
             NotifierEventArgs eventArgs = (NotifierEventArgs)Val;
 
             try {
+                _filteredMediaItems = new ClipShowContent();
                 _filteredMediaItems.MediaItems.AddRange(eventArgs.NotifierLibrary.MediaItems);
                 _mediaListCache.Clear();
                 
@@ -179,6 +183,33 @@ namespace ClipShowShell.Code {
                 Debug.WriteLine(ex.Message);
                 AddInHost.Current.MediaCenterEnvironment.Dialog(ex.Message, "Media Search", DialogButtons.Ok, 30000, true);
             }
+            _mediaSearchFinished = true;
+            _mediaGatheringCompleted.Invoke();
+        }
+
+        public void InitializeListsFromReset(object Val)
+        {
+            NotifierEventArgs temp = (NotifierEventArgs)Val;
+            _filteredMediaItems = temp.NotifierLibrary;
+            Dictionary<int, MediaTimeLineYear> timeline = new Dictionary<int, MediaTimeLineYear>();
+            // The timeline is grouped on a worker thread by PrepTimeline and handed back to
+            // PostTimeline on the UI thread. A fresh dictionary is passed each time so the one the
+            // UI already shows is not mutated while it is being read.
+            Application.DeferredInvokeOnWorkerThread(new DeferredHandler(PrepTimeline), new DeferredHandler(PostTimeline), timeline);
+            
+        }
+        public void InitializeLists(ClipShowContent source, string moreVideoContextUrl)
+        {
+            _filteredMediaItems = source;
+            // An empty URL is a normal launch and builds the year timeline. Any other value is a
+            // "more video" entry point that opens directly on items similar to that URL.
+            if (moreVideoContextUrl.Equals(""))
+            {
+                Dictionary<int, MediaTimeLineYear> timeline = new Dictionary<int, MediaTimeLineYear>();
+                Application.DeferredInvokeOnWorkerThread(new DeferredHandler(PrepTimeline), new DeferredHandler(PostTimeline), timeline);
+            }
+            else
+                MoreVideoHook(moreVideoContextUrl);
         }
 
         public void Initialize() {            
@@ -253,7 +284,7 @@ namespace ClipShowShell.Code {
         internal static String TimeLengthInd(TimeSpan source) {
             String lengthWork = "";
             
-            if (source.Hours.Equals(0))
+            if (((int)source.TotalHours).Equals(0))
             {
                 if (source.Minutes.Equals(0))
                 {
@@ -268,11 +299,11 @@ namespace ClipShowShell.Code {
             {
                 if (source.Minutes.Equals(0))
                 {
-                    lengthWork = (String.Format("({0}h)", source.Hours));
+                    lengthWork = (String.Format("({0}h)", (int)source.TotalHours));
                 }
                 else
                 {
-                    lengthWork = (String.Format("({0}h{1}m)", source.Hours, source.Minutes));
+                    lengthWork = (String.Format("({0}h{1}m)", (int)source.TotalHours, source.Minutes));
                 }                
             }
 
@@ -330,7 +361,7 @@ namespace ClipShowShell.Code {
                     fullSearchParam = String.Format("{0} {1}", fullSearchParam, dateFilters);
                 }                    
 
-                targetMedia = SearchEngine.QueryWindowsSearchAll(fullSearchParam);
+                targetMedia = SearchEngine.QueryWindowsSearchKeyword(fullSearchParam);
             }
 
             return targetMedia;
@@ -346,7 +377,7 @@ namespace ClipShowShell.Code {
             {
                 if (DateTime.Compare(media.CreationDateTime, startDate) >= 0)
                 {
-                    if (DateTime.Compare(media.CreationDateTime, endDate) <= 0)
+                    if (DateTime.Compare(media.CreationDateTime.Date, endDate) <= 0)
                         temp.Add(media);
                 }
             }
@@ -444,9 +475,28 @@ namespace ClipShowShell.Code {
                 searchParamWork.AppendFormat(" {0}", dateFilters);
             }
 
-            ClipShowContent targetMedia = SearchEngine.QueryWindowsSearchAll(searchParamWork.ToString());
+            ClipShowContent targetMedia = SearchEngine.QueryWindowsSearchKeyword(searchParamWork.ToString());
 
             return targetMedia;
+        }
+
+        /// <summary>
+        /// Wraps each metadata item in a MediaListItem so the list can be bound to the UI.
+        /// </summary>
+        internal static MediaList AddItems(ArrayListDataSet source)
+        {
+            MediaList temp = new MediaList();
+
+            ArrayListDataSet buff = new ArrayListDataSet();
+            foreach (ClipShowMetadata item in source)
+            {
+                MediaListItem registerItem = new MediaListItem();
+                registerItem.SourceItem = item;
+                buff.Add(registerItem);
+            }
+            temp.Source = buff;
+
+            return temp;
         }
 
         /// <summary>
@@ -476,8 +526,8 @@ namespace ClipShowShell.Code {
         }
 
         /// <summary>
-        /// Runs on the UI thread. The year bar is refreshed only while a year is the current
-        /// filter, and that year stays selected.
+        /// Runs on the UI thread. The year bar is rebuilt: while a year is the current filter, that
+        /// year stays selected; after a keyword or similar search it may offer "All" as well.
         /// </summary>
         protected internal void PostTimeline(object args) {
             _mediaTimeLines = (Dictionary<int, MediaTimeLineYear>)args;
@@ -486,6 +536,9 @@ namespace ClipShowShell.Code {
                 if (CurrentFilter.Type.Equals(FilterTypeEnum.Year)) {
                     this.PopulateYearTimeline(Convert.ToInt32(CurrentFilter.Value));
                 }   
+                else {
+                    this.PopulateYearTimeline(1800);
+                }
             }
         }
 
@@ -542,17 +595,17 @@ namespace ClipShowShell.Code {
         /// Any other option leaves the order unchanged.
         /// </summary>
         internal static void SortList(ArrayListDataSet source, SortOptions targetOption) {
-            if (targetOption.Equals(SortOptions.Descending)) {
+            if (targetOption.Equals(SortOptions.ByDateReverse)) {
                 MediaByDateReverseComparer comparer = new MediaByDateReverseComparer();
                 source.Sort(comparer);
             }
 
-            if (targetOption.Equals(SortOptions.Ascending)) {
+            if (targetOption.Equals(SortOptions.ByDate)) {
                 MediaByDateComparer comparer = new MediaByDateComparer();
                 source.Sort(comparer);
             }
 
-            if (targetOption.Equals(SortOptions.MetaTitleAZ)) {
+            if (targetOption.Equals(SortOptions.ByName)) {
                 MediaByNameComparer comparer = new MediaByNameComparer();
                 source.Sort(comparer);
             }
@@ -562,19 +615,19 @@ namespace ClipShowShell.Code {
         /// The title option sorts years newest first, the same as descending.
         /// </summary>
         internal static void SortFilterList(ArrayListDataSet source, SortOptions targetOption) {
-            if (targetOption.Equals(SortOptions.Descending))
+            if (targetOption.Equals(SortOptions.ByDateReverse))
             {
                 YearReverseComparer comparer = new YearReverseComparer();
                 source.Sort(comparer);
             }
 
-            if (targetOption.Equals(SortOptions.Ascending))
+            if (targetOption.Equals(SortOptions.ByDate))
             {
                 YearComparer comparer = new YearComparer();
                 source.Sort(comparer);
             }
 
-            if (targetOption.Equals(SortOptions.MetaTitleAZ)) {
+            if (targetOption.Equals(SortOptions.ByName)) {
                 YearReverseComparer comparer = new YearReverseComparer();
                 source.Sort(comparer);
             }
@@ -718,7 +771,7 @@ namespace ClipShowShell.Code {
                     String keyWork = "";
 
                     if (_currentFilter.Type.Equals(FilterTypeEnum.Month)) {
-                        MediaFilter yearVal = (MediaFilter)_appliedFilters[0];
+                        MediaFilter yearVal = _appliedFilters.Cast<MediaFilter>().First(f => f.Type.Equals(FilterTypeEnum.Year));
                         keyWork = String.Format("{0}:{1}", yearVal.Value, _currentFilter.Value);
                     }
 
@@ -873,6 +926,7 @@ namespace ClipShowShell.Code {
                     String searchParam = topicBuilder.BuildSingleTopic(source.SourceItem);
 
                     MediaFilter similarFilter = new MediaFilter(source.SourceItem.Title, FilterTypeEnum.Similar, searchParam);
+                    _mediaListCache.Clear();
                     _appliedFilters.Add(similarFilter);
                     this.ChangeViewByFilter(similarFilter);
                 }
@@ -891,6 +945,45 @@ namespace ClipShowShell.Code {
             }
 
             _menuContextChange.Invoke();
+        }
+
+        /// <summary>
+        /// Entry point used by "more video". The URL is converted to a local path and matched
+        /// against the library by path. No match shows a dialog and closes the add-in, since there
+        /// is nothing to browse.
+        /// </summary>
+        public void MoreVideoHook(string sourceUrl)
+        {
+            Uri temp = new Uri(sourceUrl);
+            ClipShowMetadata item = new ClipShowMetadata();
+            foreach (ClipShowMetadata cSItem in _filteredMediaItems.MediaItems)
+            {
+                if (cSItem.Url.Equals(temp.LocalPath))
+                {
+                    item = cSItem;
+                    break;
+                }
+            }
+            if (item.Url != null)//We found this in our library
+            {
+                Topics indexer = new Topics();
+                string keywords = indexer.BuildSingleTopic(item);
+                // _currentFilter is set to a value that differs from filter1, so
+                // ChangeViewByFilter does not skip the search.
+                _currentFilter = new MediaFilter("All",FilterTypeEnum.All,"All");
+                MediaFilter filter1 = new MediaFilter(item.Title, FilterTypeEnum.Similar, keywords);
+
+                _appliedFilters.Add(filter1);
+                ChangeViewByFilter(filter1);
+            }
+            else
+            {
+                AddInHost.Current.MediaCenterEnvironment.Dialog(
+                    "Media item was not found in clipShow library",
+                    "More Video", DialogButtons.Ok, 30000, true);
+
+                AddInHost.Current.ApplicationContext.CloseApplication();
+            }
         }
 
         /// <summary>
@@ -1130,9 +1223,9 @@ namespace ClipShowShell.Code {
             if (!_currentFilter.Equals(FilterValue)) {
                 String cacheKey = "";
                 if (FilterValue.Type.Equals(FilterTypeEnum.Month)) {
-                    // Month keys use the value of the first applied filter as the year, the same
-                    // way PostFilter builds them.
-                    MediaFilter yearVal = (MediaFilter)_appliedFilters[0];
+                    // Month keys use the applied year filter as the year, the same way PostFilter
+                    // builds them.
+                    MediaFilter yearVal = _appliedFilters.Cast<MediaFilter>().First(f => f.Type.Equals(FilterTypeEnum.Year));
                     cacheKey = String.Format("{0}:{1}", yearVal.Value, FilterValue.Value);
                 }
 
@@ -1193,7 +1286,7 @@ namespace ClipShowShell.Code {
 
             _workingQueue.Clear();
             MediaSelectionList.Clear();
-            FilterList.Options.Clear();
+            if (FilterList != null) FilterList.Options.Clear();
 
             _currentFilter = new MediaFilter();
 
@@ -1248,6 +1341,35 @@ namespace ClipShowShell.Code {
             }
             
             return playlist;
+        }
+
+        /// <summary>
+        /// ContinueOnError lets playback go on past items that fail to open.
+        /// </summary>
+        public void PlaySingleMediaItem(string sourceUrl)
+        {
+            try
+            {
+                MediaCollection episodes = new MediaCollection();
+                episodes.ContinueOnError = true;
+
+                MediaCollectionItem item = new MediaCollectionItem();
+                item.Media = sourceUrl;
+                item.PlaybackFlags = MediaItemPlaybackCapabilities.Mutable
+                | MediaItemPlaybackCapabilities.Seek
+                | MediaItemPlaybackCapabilities.PlayRate
+                | MediaItemPlaybackCapabilities.Download
+                | MediaItemPlaybackCapabilities.Pause;
+
+                episodes.Add(item);
+
+                AddInHost.Current.MediaCenterEnvironment.PlayMedia(MediaType.Video, episodes, false);
+                AddInHost.Current.MediaCenterEnvironment.MediaExperience.GoToFullScreen();
+            }
+            catch
+            {
+                Console.Write(String.Format("Playing '{0}'", sourceUrl));
+            }
         }
         
         public void PlayMediaCollection(MediaCollection source) {
@@ -1969,7 +2091,7 @@ namespace ClipShowShell.Code {
                         timeDuration = TimeSpan.FromMilliseconds(source.Duration);
                     }
 
-                    if (timeDuration.Hours.Equals(0))
+                    if (((int)timeDuration.TotalHours).Equals(0))
                     {
                         lengthWork = timeDuration.Minutes.ToString();
                         if (timeDuration.Minutes.Equals(0)) {
@@ -1984,7 +2106,7 @@ namespace ClipShowShell.Code {
                     }
                     else
                     {
-                        lengthWork = ((timeDuration.Hours * 60) + timeDuration.Minutes).ToString();
+                        lengthWork = ((int)timeDuration.TotalMinutes).ToString();
                     }                            
 
                     String lengthStr = String.Format("|{0} {1}", lengthWork, lengthSegment);
