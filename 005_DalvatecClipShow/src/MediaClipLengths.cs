@@ -3,7 +3,8 @@ using System;
 namespace Dalvatec.ClipShow
 {
 /// <summary>
-/// ClipCollection.ClipLengthInSeconds returns these values as numbers; All is 0.
+/// ClipCollection.ClipLengthInSeconds returns Short, Medium and Long as numbers; All and the
+/// longer lengths give 0.
 /// </summary>
 [Serializable]
 public enum MediaClipLengths

@@ -92,12 +92,8 @@ namespace Microsoft.MediaCenter.Hosting
 
         public static PageSession Current { get; private set; }
 
-        /// <summary>The address of the page last opened in this session.</summary>
-        public string CurrentPage { get; private set; }
-
         public void GoToPage(string source)
         {
-            CurrentPage = source;
             AddInHost.NoteCurrent("GoToPage {0}", source);
         }
     }

@@ -16,23 +16,15 @@ namespace Microsoft.MediaCenter.UI
     /// <summary>An object a page binds to: it raises PropertyChanged and can be disposed.</summary>
     public class ModelItem : IModelItemOwner, INotifyPropertyChanged, IDisposable
     {
-        private readonly IModelItemOwner _owner;
-
         public ModelItem()
         {
         }
 
         public ModelItem(IModelItemOwner owner)
         {
-            _owner = owner;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
-
-        public IModelItemOwner Owner
-        {
-            get { return _owner; }
-        }
 
         protected void FirePropertyChanged(string property)
         {
