@@ -53,8 +53,9 @@ namespace ClipShow {
                     // Assumes the stored collection has at least one item; an empty collection
                     // throws ArgumentOutOfRangeException here, outside any try block.
                     ClipItem item = (ClipItem)cc.Items[0];
-                    // Adds the clips' items to the library object held in MediaLibraries, so
-                    // selecting the same tile again appends them a second time.
+                    // The playlist's clips go into a library of their own, not the shared
+                    // "my playlists" entry of MediaLibraries.
+                    source = new ClipShowContent();
                     source.MediaItems.AddRange(item.MediaItems);
                     codeBehind.VideoMetaData.Options = codeBehind.BuildChannel(ch.Keywords, source);
                     ArrayListDataSet temp = new ArrayListDataSet();

@@ -509,6 +509,7 @@ namespace ClipShow
             {
                 _currentChannel = value;
                 _currentChannel.ClipLength = AppSettings.DefaultClipLength;
+                _currentTopic = _currentChannel.Items.Count > 0 ? (Dalvatec.ClipShow.ClipItem)_currentChannel.Items[0] : new Dalvatec.ClipShow.ClipItem();
                 ToplineStatus = string.Format("Clip length {0}", _currentChannel.ClipLength);
             }
         }

@@ -791,6 +791,7 @@ namespace ClipShow
                 options.Add(temp);
                 this._myChosenContentItems.Options = options;
                 _firstItemIn = true;
+                PlaylistChanged();
             }
 
             catch (SystemException se)
@@ -901,8 +902,10 @@ namespace ClipShow
                 newOptions.Add(mediaList.SourceItem);
             }
 
-            // The chosen list is replaced outright; _firstItemIn is left unchanged.
+            // The chosen list is replaced outright, so no placeholder is left in it.
             this._myChosenContentItems.Options = newOptions;
+            _firstItemIn = false;
+            PlaylistChanged();
         }
 
         /// <summary>
@@ -921,6 +924,7 @@ namespace ClipShow
                 // so the list never holds zero items between the two steps.
                 this._myChosenContentItems.Options.RemoveAt(0);
             }
+            PlaylistChanged();
         }
 
         /// <summary>
@@ -1179,14 +1183,21 @@ namespace ClipShow
                 this._myChosenContentItems.Options.RemoveAt(0);
             }
 
-            // The count includes every item now in the list, the placeholder having already been
-            // removed above.
+            PlaylistChanged();
+        }
+        #endregion
+
+        /// <summary>
+        /// Shows the playlist's count and tells the page that its items have changed; a
+        /// placeholder alone counts as no items.
+        /// </summary>
+        private void PlaylistChanged()
+        {
             _playListMessage = String.Format("Playlist ({0})",
-                _myChosenContentItems.Options.Count);
+                VideosAdded ? _myChosenContentItems.Options.Count : 0);
 
             _changedPlaylist.Invoke();
         }
-        #endregion
 
         public void RemoveMediaItem(int mediaIndex)
         {
@@ -1207,6 +1218,7 @@ namespace ClipShow
                 this._myChosenContentItems.Options = options;
                 _firstItemIn = true;
             }
+            PlaylistChanged();
         }
 
         public string PlaylistMessage

@@ -255,10 +255,12 @@ namespace ClipShow
 				
 				// The position can only be set after PlayMedia has loaded the file, so these two
 				// steps must stay in this order.
+				// Skip is read first: a snag restores its own clip length there.
 				AddInHost.Current.MediaCenterEnvironment.PlayMedia(MediaType.Video, CurrentUrl , false);
+				TimeSpan start = Skip;
 				if (_currentChannel.PlayClips)
 					{
-					AddInHost.Current.MediaCenterEnvironment.MediaExperience.Transport.Position = Skip;
+					AddInHost.Current.MediaCenterEnvironment.MediaExperience.Transport.Position = start;
 					}
 				}
 			catch (SystemException exp)
@@ -318,6 +320,7 @@ namespace ClipShow
 				Topics topicProvider = new Topics();
 				string queryString	=	topicProvider.BuildSingleTopic(mediaVideoEntry.SourceItem);
 
+				BuildLibraryOptions(false, false);
 				ArrayListDataSet	frags			= PopulateMediaLibrary();
 
 				for (int i = 0; i < frags.Count; i++)

@@ -98,10 +98,11 @@ namespace Dalvatec.ClipShow
                 if (File.Exists(targetFilePath) == true)
                 {
                     XmlSerializer serializer = new XmlSerializer(typeof(ThumbnailWork));
-                    FileStream sr = new FileStream(targetFilePath, FileMode.Open);
-                    ThumbnailWork result = (ThumbnailWork)serializer.Deserialize(sr);
-                    sr.Close();
-                    return result;
+                    using (FileStream sr = new FileStream(targetFilePath, FileMode.Open))
+                    {
+                        ThumbnailWork result = (ThumbnailWork)serializer.Deserialize(sr);
+                        return result;
+                    }
                 }
                 else
                 {
@@ -126,10 +127,11 @@ namespace Dalvatec.ClipShow
                 if (File.Exists(targetFilePath) == true)
                 {
                     XmlSerializer serializer = new XmlSerializer(typeof(Settings));
-                    FileStream sr = new FileStream(targetFilePath, FileMode.Open);
-                    Settings result = (Settings)serializer.Deserialize(sr);
-                    sr.Close();
-                    return result;
+                    using (FileStream sr = new FileStream(targetFilePath, FileMode.Open))
+                    {
+                        Settings result = (Settings)serializer.Deserialize(sr);
+                        return result;
+                    }
                 }
                 else
                 {
@@ -277,11 +279,11 @@ namespace Dalvatec.ClipShow
         public ClipShowContent GetMediaLibrary(string sourceFilePath)
         {
             XmlSerializer serializer = new XmlSerializer(typeof(ClipShowContent));
-            FileStream sr = new FileStream(sourceFilePath, FileMode.Open);
-            ClipShowContent result = (ClipShowContent)serializer.Deserialize(sr);
-            
-            sr.Close();
-            return result;
+            using (FileStream sr = new FileStream(sourceFilePath, FileMode.Open))
+            {
+                ClipShowContent result = (ClipShowContent)serializer.Deserialize(sr);
+                return result;
+            }
         }
         /// <summary>
         /// MediaSourceFilePath is overwritten with the path actually read, so a value stored in the
@@ -290,11 +292,12 @@ namespace Dalvatec.ClipShow
         public ClipCollection GetClipCollection(string sourceFilePath)
         {
             XmlSerializer serializer = new XmlSerializer(typeof(ClipCollection));
-            FileStream sr = new FileStream(sourceFilePath, FileMode.Open);
-            ClipCollection result = (ClipCollection)serializer.Deserialize(sr);
-            result.MediaSourceFilePath = sourceFilePath;
-            sr.Close();
-            return result;
+            using (FileStream sr = new FileStream(sourceFilePath, FileMode.Open))
+            {
+                ClipCollection result = (ClipCollection)serializer.Deserialize(sr);
+                result.MediaSourceFilePath = sourceFilePath;
+                return result;
+            }
         }
         /// <summary>
         /// Any failure to read snagItems.xml yields an empty collection named "my snags", the same
@@ -308,10 +311,11 @@ namespace Dalvatec.ClipShow
                 try
                 {
                     XmlSerializer serializer = new XmlSerializer(typeof(ClipShowContent));
-                    FileStream sr = new FileStream(targetFilePath, FileMode.Open);
-                    ClipShowContent result = (ClipShowContent)serializer.Deserialize(sr);
-                    sr.Close();
-                    return result;
+                    using (FileStream sr = new FileStream(targetFilePath, FileMode.Open))
+                    {
+                        ClipShowContent result = (ClipShowContent)serializer.Deserialize(sr);
+                        return result;
+                    }
                 }
                 catch
                 {
@@ -339,10 +343,11 @@ namespace Dalvatec.ClipShow
                 String tagSettingsDir = GetTagSettingsDir();
                 String targetFileName = String.Format(@"{0}\{1}", tagSettingsDir, fileName);
                 XmlSerializer serializer = new XmlSerializer(typeof(String[]));
-                FileStream sr = new FileStream(targetFileName, FileMode.Open);
-                String[] result = (String[])serializer.Deserialize(sr);
-                sr.Close();
-                return result;
+                using (FileStream sr = new FileStream(targetFileName, FileMode.Open))
+                {
+                    String[] result = (String[])serializer.Deserialize(sr);
+                    return result;
+                }
             }
             catch
             {

@@ -43,10 +43,14 @@ namespace ClipShow.Tests
         }
 
         [Fact]
-        public void CorruptSettingsFileGivesDefaults()
+        public void CorruptSettingsFileGivesDefaultsAndCanBeSavedOver()
         {
             File.WriteAllText(Path.Combine(_settingsDir, "Settings.xml"), "<Settings");
-            Assert.Equal(MediaClipLengths.All, _storage.GetSettings().DefaultClipLength);
+            Settings settings = _storage.GetSettings();
+            Assert.Equal(MediaClipLengths.All, settings.DefaultClipLength);
+            settings.DefaultClipLength = MediaClipLengths.Short;
+            _storage.PersistSettings(settings);
+            Assert.Equal(MediaClipLengths.Short, _storage.GetSettings().DefaultClipLength);
         }
 
         [Fact]

@@ -27,6 +27,7 @@ namespace ClipShow.Tests
             Assert.Equal(new[] { "Beach sunset", "Beach party", "Lake swim" }, Titles(main));
             Assert.Equal(2, main.ToplineChoices.Options.Count);
             Assert.Equal(Sunset.Url, main.CurrentUrl);
+            Assert.Equal("All Media-All Media", main.CurrentChannelTopic);
             Assert.Equal(TimeSpan.Zero, main.Skip);
             main.ProcessCommand(2);
             Assert.Equal("Play clip is Short", main.ToplineStatus);
@@ -38,6 +39,7 @@ namespace ClipShow.Tests
             int playlists = home.MediaLibraries.Options.Cast<ClipShowContent>().ToList().FindIndex(l => l.ContentSourceName == "my playlists");
             home.BuildMediaTopics(playlists);
             home.CurrentToplineIndex = playlists;
+            Assert.Equal(new[] { "Beach party", "Lake swim" }, Titles(home.ResultPageWithChannel));
             Assert.Equal(new[] { "Beach party", "Lake swim" }, Titles(home.ResultPageWithChannel));
 
             home.BuildMediaTags();

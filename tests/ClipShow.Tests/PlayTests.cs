@@ -105,7 +105,7 @@ namespace ClipShow.Tests
         }
 
         [Fact]
-        public void FullLengthPlayAdvancesWhenAClipEndsAndJumpsToTheFocusedClip()
+        public void FullLengthPlayAdvancesWhenAClipEndsAndJumpsToTheFocusedClipButSnagsStartAtTheirMoment()
         {
             Settings settings = Store.GetSettings();
             settings.DefaultClipLength = MediaClipLengths.All;
@@ -121,6 +121,12 @@ namespace ClipShow.Tests
             play.FadeAndPlay();
             Assert.Equal("Beach_party.wmv", Played().Last());
             Assert.DoesNotContain(AddInHost.Current.Record, l => l.StartsWith("Position"));
+
+            browse = BrowseTo("my snags");
+            browse.CurrentTileIndex = 1;
+            Assert.Equal(MediaClipLengths.Short, browse.ResultPageWithChannel.CurrentChannel.ClipLength);
+            Assert.Equal("Beach_sunset.wmv", Played().Last());
+            Assert.Equal(TimeSpan.FromSeconds(40), LastPosition());
         }
 
         [Fact]
@@ -128,6 +134,7 @@ namespace ClipShow.Tests
         {
             MediaBrowseCodeBehind browse = BrowseTo("my playlists");
             MediaPlayCodeBehind play = browse.ResultPageWithChannel;
+            Assert.Equal(new[] { "Beach party" }, play.MediaVideoChildren.Cast<MediaListItem>().Select(i => i.SourceItem.Title));
             play.ChangeTopic(new ClipItem { Name = "Lake", Keywords = "Lake" }, true);
             Assert.Equal(new[] { "Lake swim" }, Titles(play));
             Assert.Equal("Lake_swim.wmv", Played().Last());

@@ -84,7 +84,7 @@ namespace ClipShow.Tests
             page.AddMediaItem(Tile(page.MediaLibraryItems2, "All media in trips"));
             Assert.Equal(new[] { "Beach hike", "Beach party", "Beach party", "Beach sunset", "Beach sunset (clip #1)", "Beach sunset (clip #1)", "Beach sunset (clip #2)", "Beach sunset (clip #2)", "Lake swim" }, Chosen(page).OrderBy(t => t, StringComparer.Ordinal));
             Assert.Equal("Playlist (9)", page.PlaylistMessage);
-            Assert.Equal(6, changes);
+            Assert.Equal(7, changes);
 
         }
 
@@ -96,16 +96,25 @@ namespace ClipShow.Tests
             Store.PersistSettings(settings);
             MediaBrowseCodeBehind page = BrowseTo("home videos");
             page.InitializeList();
+            page.ClearList();
+            Assert.Equal("Playlist (0)", page.PlaylistMessage);
             page.AddAllMedia();
-            Assert.Equal(3, page.ChosenMediaItems.Options.Count);
+            Assert.True(page.VideosAdded);
+            Assert.Equal("Playlist (3)", page.PlaylistMessage);
+            page.RemoveMediaItem(0);
+            page.AddMediaItem2((MediaListItem)page.VideoMetaData3[0]);
+            Assert.Equal(new[] { "Beach sunset", "Lake swim", "Beach party" }, Chosen(page));
             page.RemoveMediaItem(2);
+            Assert.Equal("Playlist (2)", page.PlaylistMessage);
             page.ClearList();
             Assert.False(page.VideosAdded);
+            Assert.Equal("Playlist (0)", page.PlaylistMessage);
             page.RemoveMediaItem(0);
             Assert.Single(page.ChosenMediaItems.Options);
             page.AddMediaItem2((MediaListItem)page.VideoMetaData3[2]);
             page.AddMediaItem2((MediaListItem)page.VideoMetaData3[0]);
             Assert.Equal(new[] { "Lake swim", "Beach party" }, Chosen(page));
+            Assert.Equal("Playlist (2)", page.PlaylistMessage);
 
             MediaPlayCodeBehind play = page.ResultPageWithChannel;
             Assert.Equal("Custom Playlist", play.ClipSessionTitle);
