@@ -1,13 +1,15 @@
 // Small working replacement of the Windows Search index: the files under the indexed folders, with
 // their properties as columns, and the runner of the SQL that CSearchQueryHelper writes:
 //   SELECT "col",... FROM [server.]SystemIndex WHERE condition
-// where a condition is column = 'value', CONTAINS('text'), SCOPE='file:folder', or conditions
-// joined by AND, OR and parentheses. A server's index covers the folders its SCOPE names.
+// where a condition is column = 'value', a date column >= or < 'yyyy-MM-dd HH:mm:ss',
+// CONTAINS('text'), SCOPE='file:folder', or conditions joined by AND, OR and parentheses. A
+// server's index covers the folders its SCOPE names.
 // The indexed folders are the SEARCH_INDEX_FOLDERS environment variable (folders separated by
 // Path.PathSeparator), by default the user's Videos folder. Titles, comments, authors and
 // durations come from the ASF header where the file has one.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text.RegularExpressions;
 using AsfFormat;
@@ -147,7 +149,7 @@ namespace Microsoft.Search.Interop
 
         private sealed class Parser
         {
-            private static readonly Regex Token = new Regex("'(?:[^']|'')*'|\"[^\"]*\"|[(),=]|[^\\s(),='\"]+");
+            private static readonly Regex Token = new Regex("'(?:[^']|'')*'|\"[^\"]*\"|>=|[(),=<]|[^\\s(),=<>'\"]+");
             private readonly List<string> _tokens = new List<string>();
             private int _pos;
 
@@ -231,6 +233,12 @@ namespace Microsoft.Search.Interop
                     return item => item.Text.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0;
                 }
                 string column = Next().Trim('"');
+                if (Accept(">=") || Accept("<"))
+                {
+                    bool atLeast = _tokens[_pos - 1] == ">=";
+                    DateTime bound = DateTime.ParseExact(Literal(), "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+                    return item => (Convert.ToDateTime(item.Column(column)) >= bound) == atLeast;
+                }
                 Expect("=");
                 string value = Literal();
                 if (column.Equals("SCOPE", StringComparison.OrdinalIgnoreCase))

@@ -1,8 +1,10 @@
 // Small working replacement of the Windows Search interop types that ClipShow and ClipShow2 call:
 // the search manager, the SystemIndex catalog and its query helper, which turns a user query such
-// as "* kind:videos ext:*.wmv store:file" or "beach party" into SQL that OleDbCommand runs over
+// as "* kind:videos ext:*.wmv store:file", "beach date:1/1/2021..12/31/2021" or "beach party" into SQL that OleDbCommand runs over
 // the indexed folders (see SearchIndex.cs).
+using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using System.Text.RegularExpressions;
 
@@ -43,6 +45,7 @@ namespace Microsoft.Search.Interop
             { "kind", "System.Kind" },
             { "ext", "System.FileExtension" },
             { "store", "System.Search.Store" },
+            { "date", "System.ItemDate" },
         };
 
         private readonly string _catalog;
@@ -57,7 +60,9 @@ namespace Microsoft.Search.Interop
 
         /// <summary>
         /// Words must all be found in the item's name or text properties (CONTAINS); "*" matches
-        /// every item; name:value tests a property and name:(a OR b) either value; OR joins two terms.
+        /// every item; name:value tests a property and name:(a OR b) either value; date:first..last
+        /// is a range of days, both included, in the current culture. AND and OR bind from left to
+        /// right, whichever they are: "a OR b c" is "(a OR b) AND c".
         /// </summary>
         public string GenerateSQLFromUserQuery(string pszQuery)
         {
@@ -73,7 +78,7 @@ namespace Microsoft.Search.Interop
         private static string Conditions(List<string> tokens, ref int pos, string property)
         {
             StringBuilder sql = new StringBuilder();
-            string join = " AND ";
+            string join = " AND ", lastJoin = null;
             while (pos < tokens.Count && tokens[pos] != ")")
             {
                 string token = tokens[pos++];
@@ -109,6 +114,13 @@ namespace Microsoft.Search.Interop
                 {
                     term = string.Format("CONTAINS('{0}')", token.Trim('"').Replace("'", "''"));
                 }
+                else if (name == "date")
+                {
+                    string[] days = token.Split(new[] { ".." }, StringSplitOptions.None);
+                    DateTime first = DateTime.Parse(days[0], CultureInfo.CurrentCulture).Date;
+                    DateTime after = DateTime.Parse(days[days.Length - 1], CultureInfo.CurrentCulture).Date.AddDays(1);
+                    term = string.Format("({0} >= '{1:yyyy-MM-dd HH:mm:ss}' AND {0} < '{2:yyyy-MM-dd HH:mm:ss}')", Properties[name], first, after);
+                }
                 else
                 {
                     if (name == "kind")
@@ -124,7 +136,13 @@ namespace Microsoft.Search.Interop
 
                 if (sql.Length > 0)
                 {
+                    // What came before is one operand when the join changes.
+                    if (lastJoin != null && lastJoin != join)
+                    {
+                        sql.Insert(0, "(").Append(")");
+                    }
                     sql.Append(join);
+                    lastJoin = join;
                 }
                 sql.Append(term);
                 join = " AND ";

@@ -61,6 +61,25 @@ namespace ClipShow.Tests
             Assert.Equal(new[] { "New year", "Sand castle" }, Titles(shell));
             Assert.Equal(new[] { "2010" }, shell.FilterList.Options.Cast<MediaFilter>().Select(f => f.Name));
             Assert.Equal("Media with search results of 'beach'", shell.CurrentFilterStr);
+            Assert.Equal("play all(11m)", shell.CurrentPlayAllStr);
+
+            OnAppThread(() => shell.ProcessEditText("zebra"));
+            for (int i = 0; i < 600 && !AddInHost.Current.Record.Any(l => l.Contains("'zebra'")); i++) Thread.Sleep(50);
+            OnAppThread(delegate { });
+            Assert.Equal(new[] { "New year", "Sand castle" }, Titles(shell));
+            Assert.Equal("play all(11m)", shell.CurrentPlayAllStr);
+        }
+
+        [Fact]
+        public void KeywordSearchWithinAYearFindsThatYearsClips()
+        {
+            Clip("dog.wmv", "Dog", "running on the beach", new DateTime(2011, 3, 6), 30);
+            Clip("lake.wmv", "Lake", "beach of the lake", new DateTime(2010, 12, 31, 23, 30, 0), 30);
+            BrowserShell shell = Gather();
+            Await(shell.MediaFilterRefreshed, () => shell.ApplyFilter(Filter(shell, "2010")));
+            shell.EditTextType = EditTextTypeEnum.Search;
+            Await(shell.MediaFilterRefreshed, () => shell.ProcessEditText("beach"));
+            Assert.Equal(new[] { "New year", "Sand castle" }, Titles(shell));
         }
 
         [Fact]
@@ -73,6 +92,19 @@ namespace ClipShow.Tests
             Assert.Equal(new[] { "Birthday party", "Party games" }, Titles(shell));
             Assert.Equal(new[] { "All", "2011", "2009" }, shell.FilterList.Options.Cast<MediaFilter>().Select(f => f.Name));
             Assert.Equal("Media like 'Birthday party' ", shell.CurrentFilterStr);
+            shell.FilterList.Chosen = Filter(shell, "All");
+            Assert.Equal("2 media items", shell.MediaFilterCurrentDetail);
+        }
+
+        [Fact]
+        public void FindLikeMediaOnAGroupSearchesWithItsClipsWords()
+        {
+            Clip("pool.wmv", "Pool", "cold water slide", new DateTime(2009, 5, 2), 30);
+            File.WriteAllText(Path.Combine(Videos, "water notes.txt"), "not a video");
+            BrowserShell shell = Gather();
+            Show(shell, Filter(shell, "2010"));
+            Await(shell.MediaFilterRefreshed, () => Menu(shell, "Sand castle", "Find like media"));
+            Assert.Equal(new[] { "New year", "Sand castle", "Pool" }, Titles(shell));
         }
 
         [Fact]

@@ -337,9 +337,9 @@ namespace ClipShowShell.Code {
                     {
                         DateTime dateStart = new DateTime(Convert.ToInt32(filter.Value), 1, 1);
                         DateTime dateEnd = new DateTime(Convert.ToInt32(filter.Value), 12, 31);
-                        // DateTime values are formatted with the current culture, including their
+                        // The days are formatted as short dates of the current culture, with no
                         // time of day.
-                        dateFilters = String.Format("date:{0}..{1} ", dateStart, dateEnd);
+                        dateFilters = String.Format("date:{0:d}..{1:d} ", dateStart, dateEnd);
                     }                        
                 }
 
@@ -463,7 +463,7 @@ namespace ClipShowShell.Code {
                     {
                         DateTime dateStart = new DateTime(Convert.ToInt32(filter.Value), 1, 1);
                         DateTime dateEnd = new DateTime(Convert.ToInt32(filter.Value), 12, 31);
-                        dateFilters = String.Format("date:{0}..{1} ", dateStart, dateEnd);
+                        dateFilters = String.Format("date:{0:d}..{1:d} ", dateStart, dateEnd);
                     }   
                 }
             }
@@ -691,7 +691,6 @@ namespace ClipShowShell.Code {
         /// play-all total from zero.
         /// </summary>
         protected internal void PostFilter(object args) {
-            _contentDuration = new TimeSpan(0);
             // Keyword and similar searches replace the whole clip set with their results, so later
             // year, month and grouping views only cover those results. The timeline is rebuilt to
             // match.
@@ -702,6 +701,7 @@ namespace ClipShowShell.Code {
                     BrowserShell.SortList(mediaResults, _shellSettings.MediaSortOption);
                     _filteredMediaItems.MediaItems.Clear();
                     _filteredMediaItems.MediaItems.AddRange(mediaResults);
+                    _contentDuration = new TimeSpan(0);
                     
                     foreach (ClipShowMetadata source in mediaResults) {
                         MediaListItem item = new MediaListItem(source);
@@ -742,6 +742,7 @@ namespace ClipShowShell.Code {
             else {
                 ArrayListDataSet mediaResults = (ArrayListDataSet)args;
                 BrowserShell.SortList(mediaResults, _shellSettings.MediaSortOption);
+                _contentDuration = new TimeSpan(0);
 
                 ArrayListDataSet workingSet = new ArrayListDataSet();
                 foreach (ClipShowMetadata source in mediaResults) {
@@ -1937,7 +1938,7 @@ namespace ClipShowShell.Code {
                         }
                     }
 
-                    if (currFilter.Type.Equals(FilterTypeEnum.Year)) {
+                    if (currFilter.Type.Equals(FilterTypeEnum.Year) || currFilter.Type.Equals(FilterTypeEnum.All)) {
                         if (currFilter.Name.Equals("All")) {
                             long monthCounter = _filteredMediaItems.MediaItems.Count;
                             descriptStr = String.Format("{0} media items", monthCounter);

@@ -117,6 +117,24 @@ namespace ClipShow2.LibraryManager
         {
             StringBuilder returnString = new StringBuilder();
 
+            // A group's description carries its display text, so a group's words are its clips'
+            // own, each once.
+            if (item.IsGroupItem)
+            {
+                List<string> words = new List<string>();
+                foreach (ClipShowMetadata clip in item.GroupItems)
+                {
+                    foreach (string word in BuildSingleTopic(clip).Split(';'))
+                    {
+                        if (word.Length > 0 && !words.Contains(word))
+                        {
+                            words.Add(word);
+                        }
+                    }
+                }
+                return String.Join(";", words.ToArray());
+            }
+
             // Replaces the in-memory lists with what the tag files return before every run. The
             // current arrays are passed as the fallback values.
             KeyPhrases = StorageEngine.GetTagFile(KEY_PHRASE_FILE, KeyPhrases);
