@@ -1,7 +1,7 @@
 // Small working replacement of the Windows Search interop types that ClipShow and ClipShow2 call:
 // the search manager, the SystemIndex catalog and its query helper, which turns a user query such
-// as "* kind:videos ext:*.wmv store:file", "beach date:1/1/2021..12/31/2021" or "beach party" into SQL that OleDbCommand runs over
-// the indexed folders (see SearchIndex.cs).
+// as "* kind:videos ext:*.wmv store:file", "beach date:1/1/2021..12/31/2021" or "beach party" into
+// SQL that OleDbCommand runs over the indexed folders (see SearchIndex.cs).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
