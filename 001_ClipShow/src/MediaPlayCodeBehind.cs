@@ -255,8 +255,8 @@ namespace ClipShow
 				
 				// The position can only be set after PlayMedia has loaded the file, so these two
 				// steps must stay in this order.
-				// Skip is read first: a snag restores its own clip length there.
 				AddInHost.Current.MediaCenterEnvironment.PlayMedia(MediaType.Video, CurrentUrl , false);
+				// Skip is read before the clip mode is tested: a snag restores its own clip length there.
 				TimeSpan start = Skip;
 				if (_currentChannel.PlayClips)
 					{

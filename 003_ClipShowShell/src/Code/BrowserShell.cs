@@ -688,7 +688,7 @@ namespace ClipShowShell.Code {
         /// <summary>
         /// Runs on the UI thread after PrepFilter. It chooses its branch from _currentFilter, which
         /// ChangeViewByFilter has already set to the filter being applied. It also recomputes the
-        /// play-all total from zero.
+        /// play-all total from zero whenever it replaces the list; an empty search keeps both.
         /// </summary>
         protected internal void PostFilter(object args) {
             // Keyword and similar searches replace the whole clip set with their results, so later
