@@ -297,11 +297,11 @@ namespace ClipShow
 
 				 sc.KeywordItems.Add(_item);
 				
-				// Checked after the add, so channels are added until the countdown drops below the
-				// cut-off.
-				if (currTopCount < tpcs.Count - topCount) break;
-
+				// Counts down the channels not yet added, so channels are added until only the
+				// cut-off share is left.
 				currTopCount--;
+
+				if (currTopCount <= tpcs.Count - topCount) break;
 			}
 
 			_st.PersistMediaLibrary(sc);

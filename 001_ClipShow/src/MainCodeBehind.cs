@@ -23,8 +23,8 @@ namespace ClipShow
         private Dalvatec.ClipShow.ClipItem _currentTopic;
         private Dalvatec.ClipShow.ClipShowContent _currentLibrary;
         /// <summary>
-        /// Used both as milliseconds and as ticks. Subtracted from second counts in NotifyLength,
-        /// and multiplied into TimeSpan ticks in Skip.
+        /// Ten seconds in milliseconds, subtracted in NotifyLength from lengths that are all in
+        /// milliseconds; in Skip it is the ticks per millisecond of a start.
         /// </summary>
         private const Int32 NOTIFY_TIMER = 10000;
         private int _currentShowingVideoIndex;
@@ -265,21 +265,20 @@ namespace ClipShow
         {
 
             XmlSerializer s = new XmlSerializer(typeof(Dalvatec.ClipShow.ClipShowContent));
-            FileStream fs = new FileStream(sourceFilePath, FileMode.Open);
+            using (FileStream fs = new FileStream(sourceFilePath, FileMode.Open))
+            {
+                XmlReaderSettings settings = new XmlReaderSettings();
+                // DTDs are refused and no resolver is set, so the file cannot pull in external
+                // entities or other files.
+                settings.DtdProcessing = DtdProcessing.Prohibit;
+                settings.XmlResolver = null;
+                XmlReader reader = XmlReader.Create(fs, settings);
 
-            XmlReaderSettings settings = new XmlReaderSettings();
-            // DTDs are refused and no resolver is set, so the file cannot pull in external
-            // entities or other files.
-            settings.DtdProcessing = DtdProcessing.Prohibit;
-            settings.XmlResolver = null;
-            XmlReader reader = XmlReader.Create(fs, settings);
+                Dalvatec.ClipShow.ClipShowContent topics = (Dalvatec.ClipShow.ClipShowContent)s.Deserialize(reader);
 
-            Dalvatec.ClipShow.ClipShowContent topics = (Dalvatec.ClipShow.ClipShowContent)s.Deserialize(reader);
-
-            // The stream is closed only on success; if Deserialize throws, the file handle stays
-            // open until finalization.
-            fs.Close();
-            return topics;
+                // The stream is closed on success and when Deserialize throws.
+                return topics;
+            }
         }
 
         private void ChangeClipLength()
@@ -391,7 +390,8 @@ namespace ClipShow
                 if (mmd.IsSnagItem)
                 {
                     _currentChannel.ClipLength = mmd.SnagClipLength;
-                    return TimeSpan.Parse(mmd.SnagTimeSpan);
+                    _lastStartPosition = TimeSpan.Parse(mmd.SnagTimeSpan);
+                    return _lastStartPosition;
                 }
 
                 if (_currentChannel.PlayClips)
@@ -713,8 +713,9 @@ namespace ClipShow
                     Microsoft.MediaCenter.Hosting.AddInHost.Current.ApplicationContext.CloseApplication();
                 }
             }
-            catch (SystemException)
+            catch (SystemException ex)
             {
+                ShowDialog(@"clipShow", ex.Message, true);
             }
         }
 

@@ -205,7 +205,8 @@ namespace ClipShow
                 mediaListItem.SourceItem = rowItem;
 
                 // cache source file information for later
-                if (includeDirectoryFiles && Path.GetDirectoryName(sourceItem.Url).
+                // (a self added above is not added again)
+                if (includeDirectoryFiles && !(includeSelfInList && rowItem.Url.Equals(sourceItem.Url)) && Path.GetDirectoryName(sourceItem.Url).
                     Equals(Path.GetDirectoryName(rowItem.Url)))
                 {
                     directoryFiles.Add(mediaListItem);

@@ -531,7 +531,8 @@ namespace ClipShow
 					_currentChannel.ClipLength = mediaVideoEntry.SourceItem.SnagClipLength;
 
 					// if in Snag mode, use cached value to jump to recorded position
-					return TimeSpan.Parse(mediaVideoEntry.SourceItem.SnagTimeSpan);
+					_lastStartPosition = TimeSpan.Parse(mediaVideoEntry.SourceItem.SnagTimeSpan);
+					return _lastStartPosition;
 					}
 
 				if (_currentChannel.PlayClips)

@@ -122,8 +122,9 @@ namespace ClipShow {
             Reader wmvReader = new Reader();
             wmvReader.ReaderAlert += WMVReaderEvent;
             //First check for shortcuts (MediaLibrary links)
-            foreach (string shortCut in Directory.GetFiles(targetDir, "*.lnk",
-                                                           SearchOption.TopDirectoryOnly)) {
+            //A missing folder has none; the crawl below reports it.
+            foreach (string shortCut in Directory.Exists(targetDir) ? Directory.GetFiles(targetDir, "*.lnk",
+                                                           SearchOption.TopDirectoryOnly) : new string[0]) {
                 // Created per shortcut so items from one link never leak into the next library.
                 ArrayList shortCuts = new ArrayList();
                 ClipShowContent cont = new ClipShowContent();
@@ -217,8 +218,9 @@ namespace ClipShow {
                     _storage.PersistSnagCollection(source);
                 }
                 // Reached only when the crawl and the snag pass finish without a SystemException;
-                // otherwise a dialog is shown and the default page is not opened.
-                _goDefault.Invoke();
+                // otherwise a dialog is shown and the default page is not opened. The command is
+                // invoked on the application thread, like the property notifications.
+                Application.DeferredInvoke(delegate { _goDefault.Invoke(); }, null);
             } catch (SystemException ex) {
                 AddInHost.Current.MediaCenterEnvironment.Dialog(ex.Message, "clipShow Crawl Exception", DialogButtons.Ok,
                                                                 30000, false);
@@ -249,10 +251,10 @@ namespace ClipShow {
             //only keep top 95% of tags
             foreach (ClipTopic ct in alTopics) {
                 source.KeywordItems.Add(BuildChannel(ct.Topic, ct.Keywords, ct.MediaCount, ct.ThumbnailSample));
-                // Checked after the add, so the loop stops once ctr falls below the trimmed count
-                // (about 5% of the topics).
-                if (ctr < (alTopics.Count - topItems)) break;
+                // ctr counts the topics not yet added; the loop stops once only the trimmed share
+                // (about 5% of the topics) is left, so topItems topics are kept.
                 ctr--;
+                if (ctr <= (alTopics.Count - topItems)) break;
             }
             _storage.PersistMediaLibrary(source);
         }

@@ -227,8 +227,8 @@ namespace ClipShow
             // Opens an OLE DB connection to the Windows Search provider; the query text is Windows
             // Search SQL.
             string providerStr = string.Format("Provider=Search.CollatorDSO;Extended Properties='Application=Windows';");
-            // Every call replaces the shared static connection without closing the previous one,
-            // and the returned reader depends on it staying open.
+            // Every call replaces the shared static connection, which the caller closes after the
+            // returned reader, since the reader depends on it staying open.
             _connection = new OleDbConnection(providerStr);
             _connection.Open();
 
@@ -306,6 +306,7 @@ namespace ClipShow
                             }
                         }
                         reader.Close();
+                        _connection.Close();
                     }
                     
                     // Thumbnails are extracted once for every type before the topics are built,
@@ -313,8 +314,8 @@ namespace ClipShow
                     oHelper.PersistThumbnailWork();
                     // The two libraries are stored separately, so recorded TV keeps its own
                     // channel list.
-                    BuildTopicsAndPersist(csm);
-                    BuildTopicsAndPersist(csmDVR);
+                    if (csm.MediaItems.Count > 0) BuildTopicsAndPersist(csm);
+                    if (csmDVR.MediaItems.Count > 0) BuildTopicsAndPersist(csmDVR);
                 }
                 catch (SystemException xsex)
                 {
@@ -436,9 +437,10 @@ namespace ClipShow
             }
             finally
             {
-                // Always runs, even after a failure, so the UI leaves the startup screen.
+                // Always runs, even after a failure, so the UI leaves the startup screen. The
+                // command is invoked on the application thread, like the status text.
                 this.ReaderStatusText = "setting up browse screen";
-                _goDefault.Invoke();
+                Microsoft.MediaCenter.UI.Application.DeferredInvoke(delegate { _goDefault.Invoke(); }, null);
             }
         }
 
@@ -474,13 +476,13 @@ namespace ClipShow
                 foreach (Dalvatec.WMVHelper.ClipTopic ancestor in foundChannels)
                 {
                     source.KeywordItems.Add(BuildChannel(ancestor.Topic, ancestor.Keywords, ancestor.MediaCount, ancestor.ThumbnailSample));
-                    // Stops once the remaining count falls below the 15% share; with 20 topics it
-                    // breaks after the fourth one is added.
-                    if (thisCount < foundChannels.Count - topicCounterLowRange)
+                    // Stops once only the 15% share is left to add; with 20 topics it breaks
+                    // after the seventeenth one is added.
+                    thisCount--;
+                    if (thisCount <= foundChannels.Count - topicCounterLowRange)
                     {
                         break;
                     }
-                    thisCount--;
                 }
             }
             st.PersistMediaLibrary(source);

@@ -17,6 +17,11 @@ namespace System.Data.OleDb
         public void Open()
         {
         }
+
+        /// <summary>The index holds nothing open for a connection, so there is nothing to release.</summary>
+        public void Close()
+        {
+        }
     }
 
     public class OleDbCommand

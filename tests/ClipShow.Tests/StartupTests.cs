@@ -53,10 +53,7 @@ namespace ClipShow.Tests
             storage.PersistSnagCollection(snags);
 
             StartupCodeBehind page = new StartupCodeBehind();
-            ManualResetEvent goDefault = new ManualResetEvent(false);
-            page.GoDefault.Invoked += delegate { goDefault.Set(); };
-            page.KickoffCrawl();
-            Assert.True(goDefault.WaitOne(60000));
+            Assert.True(GoesDefaultOnApplicationThread(page.GoDefault, page.KickoffCrawl));
             Assert.Equal("setting up browse screen", page.ReaderStatusText);
 
             ClipShowContent[] libraries = storage.GetMediaLibraries().Cast<ClipShowContent>().ToArray();
@@ -74,6 +71,48 @@ namespace ClipShow.Tests
             Assert.Contains(jobs, j => j.ThumbnailTargetFilePath == Path.Combine(Scratch, "snag.jpg") && j.StartFrame == 20);
             Assert.Contains(jobs, j => j.Title == "Lake swim");
             Assert.Equal(new[] { "Beach day" }, storage.GetSnagCollection().MediaItems.Cast<MediaMetaData>().Select(m => m.Title));
+        }
+
+        [Fact]
+        public void StartupKeepsRecordedTvWhenNoOtherMediaIsIndexed()
+        {
+            AsfFile.Write(Path.Combine(Scratch, "indexed", "news.dvr-ms"), "Evening news", null, null, 18000000000, "WM/SubTitleDescription", "weather");
+
+            StartupCodeBehind page = new StartupCodeBehind();
+            Assert.True(GoesDefaultOnApplicationThread(page.GoDefault, page.KickoffCrawl));
+
+            ClipShowContent[] libraries = new Storage().GetMediaLibraries().Cast<ClipShowContent>().ToArray();
+            Assert.DoesNotContain(libraries, l => l.ContentSourceName == "my media");
+            Assert.Equal("Evening news", ((MediaMetaData)libraries.Single(l => l.ContentSourceName == "my recorded tv").MediaItems[0]).Title);
+        }
+
+        /// <summary>The older startup page reports a missing Videos folder and goes on.</summary>
+        [Fact]
+        public void OlderStartupPageGoesOnPastAMissingFolder()
+        {
+            string config = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            WriteFile("config/user-dirs.dirs", "XDG_PICTURES_DIR=\"" + Path.Combine(Scratch, "Pictures") + "\"\n");
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Scratch, "config"));
+            try
+            {
+                StartUpCodeBehind page = new StartUpCodeBehind();
+                Assert.True(GoesDefaultOnApplicationThread(page.GoDefault, page.KickoffCrawl));
+                Assert.Contains(AddInHost.Current.Record, l => l.Contains("My Videos was unable to be accessed by clipShow"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+            }
+        }
+
+        /// <summary>Starts the crawl and tells whether GoDefault came, on Media Center's application thread.</summary>
+        private static bool GoesDefaultOnApplicationThread(Microsoft.MediaCenter.UI.Command goDefault, Action kickoff)
+        {
+            bool onApplicationThread = false;
+            ManualResetEvent done = new ManualResetEvent(false);
+            goDefault.Invoked += delegate { onApplicationThread = Microsoft.MediaCenter.UI.Application.IsApplicationThread; done.Set(); };
+            kickoff();
+            return done.WaitOne(60000) && onApplicationThread;
         }
     }
 }
