@@ -38,7 +38,7 @@ namespace ClipShow.Tests
         [Fact]
         public void LibraryIsWrittenUnderItsSourceAndReadBack()
         {
-            ClipShowContent library = new ClipShowContent { ContentSourceType = ContentSource.WindowsHomeServer };
+            ClipShowContent library = new ClipShowContent { ContentSourceType = ContentSource.WindowsHomeServer, ContentDuration = TimeSpan.FromSeconds(75) };
             ClipShowMetadata group = new ClipShowMetadata { Title = "day", IsGroupItem = true };
             group.GroupItems.Add(new ClipShowMetadata { Title = "one", Duration = 50000000 });
             library.MediaItems.Add(group);
@@ -47,6 +47,7 @@ namespace ClipShow.Tests
             Assert.Equal(StorageEngine.MediaLibraryPath("WindowsHomeServer"), path);
             ClipShowContent back = StorageEngine.GetMediaLibrary("WindowsHomeServer");
             ClipShowMetadata backGroup = (ClipShowMetadata)back.MediaItems[0];
+            Assert.Equal(TimeSpan.FromSeconds(75), back.ContentDuration);
             Assert.True(backGroup.IsGroupItem);
             Assert.Equal(50000000, ((ClipShowMetadata)backGroup.GroupItems[0]).Duration);
             Assert.Throws<FileNotFoundException>(() => StorageEngine.GetMediaLibrary("Homegroup"));

@@ -34,11 +34,22 @@ namespace ClipShow2.MediaTypes
 			set { _contentSourceName = value; }
 		}
 
-		[XmlElement]
+		[XmlIgnore]
 		public TimeSpan ContentDuration
 		{
 			get { return _contentDuration; }
 			set { _contentDuration = value; }
+		}
+
+		/// <summary>
+		/// ContentDuration as it is stored: the serializer writes a TimeSpan as an empty element,
+		/// so it is kept as an XML duration; an empty element reads as zero.
+		/// </summary>
+		[XmlElement("ContentDuration")]
+		public string ContentDurationText
+		{
+			get { return XmlConvert.ToString(_contentDuration); }
+			set { _contentDuration = string.IsNullOrEmpty(value) ? TimeSpan.Zero : XmlConvert.ToTimeSpan(value); }
 		}
 
 		/// <summary>

@@ -52,6 +52,7 @@ namespace ClipShow2.Storage
                     // If the value is missing, the cast gives null and the caller's Length check
                     // throws.
                     targetDir = (string)checkKey.GetValue("Videos");
+                    checkKey.Close();
                 }
                 else
                 {
@@ -87,6 +88,7 @@ namespace ClipShow2.Storage
                 if (checkKey != null)
                 {
                     targetDir = (string)checkKey.GetValue("Name");
+                    checkKey.Close();
                 }
                 
                 return targetDir;

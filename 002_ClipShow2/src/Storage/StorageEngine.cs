@@ -162,13 +162,13 @@ namespace ClipShow2.Storage
 					XmlSerializer x = new XmlSerializer(typeof(Settings));
 
 					//create a file stream to read from
-					FileStream fs = new FileStream(sourceFileName, FileMode.Open);
+					using (FileStream fs = new FileStream(sourceFileName, FileMode.Open))
+					{
+						//deserialize
+						Settings result = (Settings)x.Deserialize(fs);
 
-					//deserialize
-					Settings result = (Settings)x.Deserialize(fs);
-					fs.Close();
-
-					return result;
+						return result;
+					}
 				}
 				else
 				{
@@ -194,13 +194,13 @@ namespace ClipShow2.Storage
 			XmlSerializer x = new XmlSerializer(typeof(ClipShowContent));
 
 			//create a file stream to read from
-			FileStream fs = new FileStream(sourceFileName, FileMode.Open);
+			using (FileStream fs = new FileStream(sourceFileName, FileMode.Open))
+			{
+				//deserialize
+				ClipShowContent result = (ClipShowContent)x.Deserialize(fs);
 
-			//deserialize
-            ClipShowContent result = (ClipShowContent)x.Deserialize(fs);
-			fs.Close();
-
-			return result;
+				return result;
+			}
 		}
 
 		/// <summary>
@@ -220,13 +220,13 @@ namespace ClipShow2.Storage
 				XmlSerializer x = new XmlSerializer(typeof(string[]));
 
 				//create a file stream to read it in
-				FileStream fs = new FileStream(targetFileName, FileMode.Open);
+				using (FileStream fs = new FileStream(targetFileName, FileMode.Open))
+				{
+					//deserialize
+					string[] result = (string[])x.Deserialize(fs);
 
-				//deserialize
-				string[] result = (string[])x.Deserialize(fs);
-				fs.Close();
-
-				return result;
+					return result;
+				}
 
 			}
 			catch
