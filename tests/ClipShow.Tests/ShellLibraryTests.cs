@@ -77,5 +77,23 @@ namespace ClipShow.Tests
             Assert.Equal("2010", ((MediaFilter)shell.FilterList.Chosen).Name);
             Assert.Equal(" ", shell.CurrentFilterStr);
         }
+
+        /// <summary>A year of over 100 clips is cached; a search drops the cache and the year is shown again.</summary>
+        [Fact]
+        public void ALargeYearIsShownAgainAfterASearch()
+        {
+            for (int day = 0; day < 101; day++)
+            {
+                Clip("daily/" + day + ".wmv", "Walk " + day, "daily walk", new DateTime(2012, 1, 1, 9, 0, 0).AddDays(day), 10);
+            }
+            BrowserShell shell = Gather();
+            Assert.Equal(101, Show(shell, Filter(shell, "2012")).Length);
+
+            shell.EditTextType = EditTextTypeEnum.Search;
+            Await(shell.MediaFilterRefreshed, () => shell.ProcessEditText("daily"));
+            Assert.Equal(101, Show(shell, Filter(shell, "2012")).Length);
+            OnAppThread(delegate { });
+            Assert.Equal("play all(16m)", shell.CurrentPlayAllStr);
+        }
     }
 }

@@ -166,8 +166,10 @@ namespace ClipShowShell.Code {
             NotifierEventArgs eventArgs = (NotifierEventArgs)Val;
 
             try {
-                _filteredMediaItems = new ClipShowContent();
-                _filteredMediaItems.MediaItems.AddRange(eventArgs.NotifierLibrary.MediaItems);
+                // The new set is filled before it is swapped in, since a worker may be reading the set.
+                ClipShowContent gathered = new ClipShowContent();
+                gathered.MediaItems.AddRange(eventArgs.NotifierLibrary.MediaItems);
+                _filteredMediaItems = gathered;
                 _mediaListCache.Clear();
                 
                 // media timelines
@@ -699,8 +701,11 @@ namespace ClipShowShell.Code {
                 ArrayListDataSet workingSet = new ArrayListDataSet();
                 if (mediaResults.Count > 0) {
                     BrowserShell.SortList(mediaResults, _shellSettings.MediaSortOption);
-                    _filteredMediaItems.MediaItems.Clear();
-                    _filteredMediaItems.MediaItems.AddRange(mediaResults);
+                    // A new set is swapped in rather than the current one changed, since a worker
+                    // may still be counting or filtering the current one.
+                    ClipShowContent results = new ClipShowContent();
+                    results.MediaItems.AddRange(mediaResults);
+                    _filteredMediaItems = results;
                     _contentDuration = new TimeSpan(0);
                     
                     foreach (ClipShowMetadata source in mediaResults) {
@@ -783,7 +788,8 @@ namespace ClipShowShell.Code {
                     if (keyWork.Length > 0) {
                         if (!_mediaListCache.ContainsKey(keyWork)) {
                             _mediaListCache.Add(keyWork, workingSet);
-                            _mediaListCacheTS.Add(keyWork, _contentDuration);
+                            // Clearing the list cache leaves the totals, so a key may be there already.
+                            _mediaListCacheTS[keyWork] = _contentDuration;
                         }
                     }
                 }
@@ -1013,13 +1019,15 @@ namespace ClipShowShell.Code {
             foreach (ClipShowMetadata clip in _filteredMediaItems.MediaItems) {
                 if (groupDate.Equals(clip.CreationDateTime.ToShortDateString())) {
                     groupitemsWork.Add(clip);   
-                    groupingItem.GroupItems.Add(clip);
+                    // A group already on that day gives its clips and their lengths, not itself.
+                    if (!clip.IsGroupItem) groupingItem.GroupItems.Add(clip);
 
                     if (!clip.Duration.Equals(-1)) {
                         groupingItem.GroupDuration += clip.Duration;
                     }
 
                     if (clip.IsGroupItem) {
+                        groupingItem.GroupDuration += clip.GroupDuration;
                         groupingItem.GroupItems.AddRange(clip.GroupItems);
                         groupitemsWork.AddRange(clip.GroupItems);   
                     }

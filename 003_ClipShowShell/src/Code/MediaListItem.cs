@@ -101,9 +101,12 @@ namespace ClipShowShell.Code
 			return CreateImageThumbnailText(medSource);
 		}
 
+		// One generator for all placeholders: new ones made close together would share a seed.
+		private static readonly Random s_backgroundRandom = new Random();
+
 		internal static Brush GetBrushBackground()
 		{
-			var rand = new Random();
+			var rand = s_backgroundRandom;
 			// Picks one of four background colours at random for each placeholder.
 			switch (rand.Next(1, 5))
 			{

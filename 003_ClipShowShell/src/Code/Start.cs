@@ -120,8 +120,10 @@ namespace ClipShowShell.Code
                     {
 
                         Microsoft.WindowsAPICodePack.Shell.ShellFile tempShellFile = Microsoft.WindowsAPICodePack.Shell.ShellFile.FromFilePath(mItem.Url);
-                        System.Drawing.Bitmap img = tempShellFile.Thumbnail.Bitmap;
-                        img.Save(mItem.ThumbnailUrl.Replace('\\', System.IO.Path.DirectorySeparatorChar));
+                        using (System.Drawing.Bitmap img = tempShellFile.Thumbnail.Bitmap)
+                        {
+                            img.Save(mItem.ThumbnailUrl.Replace('\\', System.IO.Path.DirectorySeparatorChar));
+                        }
 
                     }
                     catch (System.SystemException seEx)

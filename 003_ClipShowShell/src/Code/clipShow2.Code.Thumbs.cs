@@ -45,8 +45,10 @@ namespace ClipShowShell.Code
                     {
                         // Bitmap.Save hands its path to GDI+ unmapped, so it gets this platform's separators.
                         ShellFile myfile = ShellFile.FromFilePath(cm.Url);
-                        Bitmap img = myfile.Thumbnail.Bitmap;
-                        img.Save(cm.ThumbnailUrl.Replace('\\', Path.DirectorySeparatorChar));
+                        using (Bitmap img = myfile.Thumbnail.Bitmap)
+                        {
+                            img.Save(cm.ThumbnailUrl.Replace('\\', Path.DirectorySeparatorChar));
+                        }
                     }
                     catch (System.SystemException ex)
                     {
@@ -65,12 +67,14 @@ namespace ClipShowShell.Code
                             try
                             {
                                 ShellFile myfile = ShellFile.FromFilePath(cmg.Url);
-                                Bitmap img = myfile.Thumbnail.Bitmap;
-                                img.Save(cmg.ThumbnailUrl.Replace('\\', Path.DirectorySeparatorChar));
+                                using (Bitmap img = myfile.Thumbnail.Bitmap)
+                                {
+                                    img.Save(cmg.ThumbnailUrl.Replace('\\', Path.DirectorySeparatorChar));
+                                }
                             }
                             catch (System.SystemException ex)
                             {
-                                System.Diagnostics.Debug.WriteLine("clipShow2.ExtractThumbs:{0}", ex.Message);
+                                System.Diagnostics.Debug.WriteLine(string.Format("clipShow2.ExtractThumbs:{0}", ex.Message));
                             }
                         }
                     }
