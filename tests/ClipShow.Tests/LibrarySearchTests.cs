@@ -169,5 +169,12 @@ namespace ClipShow.Tests
             ClipShowMetadata clip = new ClipShowMetadata { Title = "Grandma Rose at Disney World", Description = "Birthday party with the Smith kids", Url = Path.Combine(_videos, "party.wmv") };
             Assert.Equal("Birthday party;Smith kids;Disney World;Grandma Rose;party", new Topics().BuildSingleTopic(clip));
         }
+
+        [Fact]
+        public void SingleTopicClosesAGroupInParenthesesAndDropsLongNumbers()
+        {
+            ClipShowMetadata clip = new ClipShowMetadata { Title = "(Lake Tahoe) hike 20070304123456", Description = "", Url = Path.Combine(_videos, "lake.wmv") };
+            Assert.Equal("Lake Tahoe;hike;lake", new Topics().BuildSingleTopic(clip));
+        }
     }
 }

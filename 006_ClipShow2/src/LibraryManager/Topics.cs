@@ -275,15 +275,15 @@ namespace ClipShow2.LibraryManager
         }
 
         /// <summary>
-        /// Returns true for noise words, expanded verb forms and ordinals such as "21st". Word
-        /// comparisons lower-case the input only, so list entries must be lower case to match.
+        /// Returns true for noise words, expanded verb forms and ordinals such as "21st". Noise
+        /// words are compared in lower case on both sides, so "Monday" in the list matches too.
         /// </summary>
         private bool CheckForNoise(string source)
         {
             bool result = false;
             foreach (string noise in NoiseWords)
             {
-                if (source.ToLower().Equals(noise))
+                if (source.ToLower().Equals(noise.ToLower()))
                 {
                    result = true;
                    break;
@@ -459,14 +459,20 @@ namespace ClipShow2.LibraryManager
                         // word.
                         int convert = Convert.ToInt32(temp);
                     }
+                    catch (OverflowException)
+                    {
+                        // A number too long for Int32 is dropped like any other number.
+                    }
                     catch (FormatException)
                     {
-                        // multi word phrases end with a closing paren
-                        if (temp.EndsWith(")"))
+                        // multi word phrases end with a closing paren (Scrubber has already taken
+                        // it off temp)
+                        if (phrase.EndsWith(")") || temp.EndsWith(")"))
                         {
                             // A word ending in ')' closes a group started by "(". For example,
-                            // "(Lake" and "Tahoe)" produce the single key "Lake Tahoe".
-                            comboName = String.Format("{0} {1}", comboName, temp.Substring(0, temp.Length - 1));
+                            // "(Lake" and "Tahoe)" produce the single key "Lake Tahoe", and "(Tahoe)"
+                            // gives "Tahoe". The words after it are read on their own again.
+                            comboName = String.Format("{0} {1}", comboName, temp.TrimEnd(')')).Trim().TrimStart('(');
                             if (result.ContainsKey(comboName))
                             {
                                 result[comboName] += 1;
@@ -475,6 +481,7 @@ namespace ClipShow2.LibraryManager
                             {
                                 result.Add(comboName, 1);
                             }
+                            comboName = "";
                         }
                         else
                         {

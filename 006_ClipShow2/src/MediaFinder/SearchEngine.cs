@@ -39,7 +39,8 @@ namespace ClipShow2.MediaFinder
 
         /// <summary>
         /// Opens a fresh connection to the Windows Search provider and runs one SQL statement. The
-        /// reader needs this connection open for as long as rows are read from it.
+        /// reader needs this connection open for as long as rows are read from it, so the caller
+        /// closes the connection after the reader.
         /// </summary>
         private static OleDbDataReader ExecuteReader(string query)
         {
@@ -81,9 +82,15 @@ namespace ClipShow2.MediaFinder
                 metadata.Duration = -1;
             }
 
-            // This read has no try block, so a missing date throws out of this method into the
-            // caller's catch, which ends the rest of that query loop.
-            metadata.CreationDateTime = (DateTime)reader.GetValue(2);
+            try
+            {
+                metadata.CreationDateTime = (DateTime)reader.GetValue(2);
+            }
+            catch
+            {
+                // A clip without a date takes its file's creation time, and the query goes on.
+                metadata.CreationDateTime = File.GetCreationTime(sourceFilePath);
+            }
 
             try
             {
@@ -290,6 +297,7 @@ namespace ClipShow2.MediaFinder
                     }
                 }
                 reader.Close();
+                _connection.Close();
 
                 // The home server is queried only when it is both available and enabled in the
                 // settings.
@@ -330,12 +338,13 @@ namespace ClipShow2.MediaFinder
                                 }
                             }
                             reader2b.Close();
+                            _connection.Close();
                         }
                         catch (SystemException syerr)
                         {
                             // Home server failures are only logged, so the local results collected
                             // above are still returned.
-                            Debug.WriteLine("WHS Query:{0}", syerr.Message);
+                            Debug.WriteLine(string.Format("WHS Query:{0}", syerr.Message));
                         }
                     }
                 } //IncludeWindowsHomeServer
@@ -397,10 +406,11 @@ namespace ClipShow2.MediaFinder
                                                 }
                                             }
                                             reader3hg.Close();
+                                            _connection.Close();
                                         }
                                         catch (SystemException syerr)
                                         {
-                                            Debug.WriteLine("HG Query:{0}", syerr.Message);
+                                            Debug.WriteLine(string.Format("HG Query:{0}", syerr.Message));
                                         }
                                     }
                                     // Only the first child named "Videos" is searched for each
@@ -417,7 +427,7 @@ namespace ClipShow2.MediaFinder
             {
                 // Any failure here still falls through, so the items collected up to that point
                 // are returned and grouped as usual.
-                Debug.WriteLine("{0}", syerr.Message);
+                Debug.WriteLine(syerr.Message);
             }
 
 
@@ -467,6 +477,7 @@ namespace ClipShow2.MediaFinder
                     }
                 }
                 reader.Close();
+                _connection.Close();
 
                 // Unlike the homegroup search below, home server errors are caught here, so local
                 // results survive them.
@@ -500,12 +511,13 @@ namespace ClipShow2.MediaFinder
                                 }
                             }
                             reader2b.Close();
+                            _connection.Close();
                         }
                     } //IncludeWindowsHomeServer
                 }
                 catch (SystemException syerr)
                 {
-                    Debug.WriteLine("{0}", syerr.Message);
+                    Debug.WriteLine(syerr.Message);
                 }
 
 
@@ -561,6 +573,7 @@ namespace ClipShow2.MediaFinder
                                                 }
                                             }
                                             reader3hg.Close();
+                                            _connection.Close();
                                         }
                                         catch
                                         {
