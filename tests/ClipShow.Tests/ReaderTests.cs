@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Dalvatec.ClipShow;
 using Dalvatec.WMVHelper;
@@ -42,6 +43,34 @@ namespace ClipShow.Tests
             Assert.EndsWith("_a.jpg", wmv.ThumbnailUrl);
             Assert.Equal(wmv.ThumbnailUrl, ((ThumbnailPayloadItem)work[1]).ThumbnailTargetFilePath);
             Assert.Equal(wmv.Url, ((ThumbnailPayloadItem)work[1]).SourceMediaFilePath);
+        }
+
+        [Fact]
+        public void MetadataIsReadFromUpperCaseNamesMarkedTitlesAndBareRecordings()
+        {
+            string harbour = AsfFile.Write(Path.Combine(Scratch, "HARBOUR.WMV"), "\uFEFFHarbour boats", "Ann", "sails", 600000000UL);
+            string match = AsfFile.Write(Path.Combine(Scratch, "match.dvr-ms"), "Match", null, null, 18000000000UL);
+            Reader reader = new Reader();
+
+            MediaMetaData boats = reader.ReadMetaData(harbour);
+            Assert.Equal(new object[] { "Harbour boats", "Ann", 60000 }, new object[] { boats.Title, boats.Author, boats.Duration });
+            MediaMetaData recording = reader.ReadMetaData(match);
+            Assert.Equal(new object[] { "Match", "", 1800000 }, new object[] { recording.Title, recording.Description, recording.Duration });
+        }
+
+        [Fact]
+        public void CrawlSkipsAShortcutBackToAFolderBeingCrawled()
+        {
+            Storage storage = new Storage();
+            Settings settings = storage.GetSettings();
+            settings.MediaTypes = new[] { "*.wmv", "*.lnk" };
+            storage.PersistSettings(settings);
+            AsfFile.Write(Path.Combine(Scratch, "trip", "day", "a.wmv"), "Day one", null, null, 600000000UL);
+            ShellLinkFile.Write(Path.Combine(Scratch, "trip", "day", "up.lnk"), Path.Combine(Scratch, "trip"));
+
+            ArrayList items = new Reader().CrawlDirectory("trip", Path.Combine(Scratch, "trip"), true);
+
+            Assert.Equal(new[] { "Day one" }, items.Cast<MediaMetaData>().Select(m => m.Title));
         }
 
         [Fact]

@@ -38,6 +38,12 @@ namespace ClipShow.Tests
         }
 
         [Fact]
+        public void GroupInParenthesesIsOneTopicAndTheWordsAfterItCount()
+        {
+            Assert.Equal("Lake Tahoe;hike;Monterey;beach", new Topics().BuildSingleTopic(Item("(Lake Tahoe) hike, (Monterey) beach", "", "1")));
+        }
+
+        [Fact]
         public void NumberBeyondInt32IsDroppedLikeOtherNumbers()
         {
             Assert.Equal("Goal", new Topics().BuildSingleTopic(Item("Goal 20070304123456", "", "1")));

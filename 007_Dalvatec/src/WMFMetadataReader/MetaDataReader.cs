@@ -44,16 +44,22 @@ namespace WMFMetadataReader
                      *"WMFSDK_VERSION", "WMSDK_NSECS", "WMSDK_VERSION"VT_UI4Constants reflecting details about the source SDK
                  */
 
-                myInfo = (WMFSDKWrapper.IWMHeaderInfo3)myEditor;
-                // The first call passes a null buffer to get only the required size in pdwSize.
-                // The second call fills a buffer of that size.
-                myInfo.GetAttributeByName(ref wStreamNum,
-                    attrName, out pType, pvValue, ref pdwSize);
-                pvValue = new Byte[pdwSize];
-                myInfo.GetAttributeByName(ref wStreamNum,
-                    attrName, out pType, pvValue, ref pdwSize);
-
-                myEditor.Close();
+                // The editor is closed even when the attribute cannot be read.
+                try
+                {
+                    myInfo = (WMFSDKWrapper.IWMHeaderInfo3)myEditor;
+                    // The first call passes a null buffer to get only the required size in pdwSize.
+                    // The second call fills a buffer of that size.
+                    myInfo.GetAttributeByName(ref wStreamNum,
+                        attrName, out pType, pvValue, ref pdwSize);
+                    pvValue = new Byte[pdwSize];
+                    myInfo.GetAttributeByName(ref wStreamNum,
+                        attrName, out pType, pvValue, ref pdwSize);
+                }
+                finally
+                {
+                    myEditor.Close();
+                }
 
                 // The array has the SDK-reported size. For "Duration" that is the 8 bytes read as
                 // a UInt64.
@@ -100,15 +106,20 @@ namespace WMFMetadataReader
                      *"WMFSDK_VERSION", "WMSDK_NSECS", "WMSDK_VERSION"VT_UI4Constants reflecting details about the source SDK
                  */
 
-                myInfo = (WMFSDKWrapper.IWMHeaderInfo3)myEditor;
-                myInfo.GetAttributeByName(ref wStreamNum,
-                    attrName, out pType, pvValue, ref pdwSize);
-                pvValue = new Byte[pdwSize];
-                myInfo.GetAttributeByName(ref wStreamNum,
-                    attrName, out pType, pvValue, ref pdwSize);
-
-
-                myEditor.Close();
+                // The editor is closed even when the attribute cannot be read.
+                try
+                {
+                    myInfo = (WMFSDKWrapper.IWMHeaderInfo3)myEditor;
+                    myInfo.GetAttributeByName(ref wStreamNum,
+                        attrName, out pType, pvValue, ref pdwSize);
+                    pvValue = new Byte[pdwSize];
+                    myInfo.GetAttributeByName(ref wStreamNum,
+                        attrName, out pType, pvValue, ref pdwSize);
+                }
+                finally
+                {
+                    myEditor.Close();
+                }
 
                 // The bytes are decoded as UTF-16 characters, two bytes each.
                 return ConvertAttrToString(pvValue, pdwSize);
@@ -138,33 +149,30 @@ namespace WMFMetadataReader
             {
                 value = String.Empty;
             }		
-            else if (254 == Convert.ToInt16(pbValue[0]) && 
-                255 == Convert.ToInt16(pbValue[1])) //if "FFFE"
+            else if (255 == Convert.ToInt16(pbValue[0]) && 
+                254 == Convert.ToInt16(pbValue[1])) //if "FFFE"
             {	//little-endian
-                // This branch prefixes its output with the marker text, and that marker stays in
-                // the returned string.
-                value = "UTF-16LE BOM+";
+                value = "";
                 if (4 <= dwValueLen)
                 {
-                    // The loop stops 2 bytes before the end, dropping the final UTF-16 null
-                    // terminator. The BOM bytes at 0 and 1 are decoded as a character too.
-                    for (int i = 0; i < pbValue.Length - 2; i+=2 )
+                    // The loop starts after the BOM and stops 2 bytes before the end, dropping the
+                    // final UTF-16 null terminator.
+                    for (int i = 2; i < pbValue.Length - 2; i+=2 )
                     {
                         value += Convert.ToString(BitConverter.ToChar(pbValue,i));
                     }
                 }
             }
-            else if (255 == Convert.ToInt16(pbValue[0]) && 
-                254 == Convert.ToInt16(pbValue[1]))		//if "FEFF"
+            else if (254 == Convert.ToInt16(pbValue[0]) && 
+                255 == Convert.ToInt16(pbValue[1]))		//if "FEFF"
             {	//big-endian
-                value = "UTF-16BE BOM+";
+                value = "";
                 if (4 <= dwValueLen)
                 {
-                    // Characters are still read with BitConverter in machine byte order, not
-                    // swapped for big-endian.
-                    for (int i = 0; i < pbValue.Length - 2; i += 2)
+                    // Each character's high byte comes first.
+                    for (int i = 2; i < pbValue.Length - 2; i += 2)
                     {
-                        value += Convert.ToString(BitConverter.ToChar(pbValue, i));
+                        value += Convert.ToString((char)((pbValue[i] << 8) | pbValue[i + 1]));
                     }
                 }
             }

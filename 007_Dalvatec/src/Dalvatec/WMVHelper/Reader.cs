@@ -31,6 +31,8 @@ namespace Dalvatec.WMVHelper
     {
         private ReaderEventHandler ReaderEvent;
         private ThumbnailWork _thumbNailWork = new ThumbnailWork();
+        // The folders whose crawl is under way, so a shortcut back to one of them is not followed.
+        private ArrayList _crawling = new ArrayList();
 
         public Reader()
         {
@@ -157,16 +159,19 @@ namespace Dalvatec.WMVHelper
         }
 
         /// <summary>
-        /// Returns null, not an empty list, when directoryPath does not exist. Recursive calls pass
-        /// that null to AddRange, which throws for a missing subfolder or shortcut target.
+        /// Returns null, not an empty list, when directoryPath does not exist or is already being
+        /// crawled. Recursive calls pass that null to AddRange, which throws for a missing subfolder
+        /// or shortcut target; for a shortcut the throw is caught and the shortcut skipped.
         /// </summary>
         public ArrayList CrawlDirectory(string channelName, string directoryPath, bool recursiveCrawl)
         {
             Storage localStore = new Storage();
             string[] mediaTypes = localStore.GetSettings().AllMediaTypes;
+            string crawlKey = Directory.Exists(directoryPath) ? Path.GetFullPath(directoryPath) : "";
                         
-            if (Directory.Exists(directoryPath))
+            if (Directory.Exists(directoryPath) && !_crawling.Contains(crawlKey))
             {
+                _crawling.Add(crawlKey);
                 ArrayList arrayOfMetaData = new ArrayList();
                 if (recursiveCrawl)
                 {
@@ -198,7 +203,8 @@ namespace Dalvatec.WMVHelper
                                 WshShell myShell = new WshShellClass();
                                 IWshShortcut myShortcut = (IWshShortcut)myShell.CreateShortcut(file);
                                 // A shortcut target is always crawled recursively, whatever
-                                // recursiveCrawl says. A shortcut loop has no guard.
+                                // recursiveCrawl says. A shortcut back to a folder being crawled
+                                // gives null and is skipped.
                                 arrayOfMetaData.AddRange(CrawlDirectory(channelName, myShortcut.TargetPath, true));
                             }
                             catch
@@ -227,6 +233,7 @@ namespace Dalvatec.WMVHelper
 
                 }
 
+                _crawling.Remove(crawlKey);
                 return arrayOfMetaData;
 
             }
@@ -244,9 +251,8 @@ namespace Dalvatec.WMVHelper
             MediaMetaData myItem = new MediaMetaData();
             Storage localStorage = new Storage();
 
-            // EndsWith is case-sensitive here, so ".WMV" or ".DVR-MS" fall through to the
-            // filename-only branch.
-            if (sourceFilePath.EndsWith(".dvr-ms") || sourceFilePath.EndsWith(".wtv"))
+            // The extension is compared in lower case, so ".WMV" or ".DVR-MS" are read too.
+            if (sourceFilePath.ToLower().EndsWith(".dvr-ms") || sourceFilePath.ToLower().EndsWith(".wtv"))
             {
                 // ... and to manipulate individual attributes:
                 AsfMetadataEditor myEditor = new AsfMetadataEditor(sourceFilePath, /*readOnly*/true);
@@ -297,9 +303,9 @@ namespace Dalvatec.WMVHelper
                         myItem.Author = "";
                     }
 
-                    //This throws a null exception from time to time.
-                    myItem.Title = (string)Title.Value;
-                    myItem.Description = (string)Description.Value;
+                    //A recording without a title or description takes its file name and no text.
+                    myItem.Title = Title == null ? Path.GetFileNameWithoutExtension(sourceFilePath) : (string)Title.Value;
+                    myItem.Description = Description == null ? "" : (string)Description.Value;
                     myItem.Url = sourceFilePath;
 
                     try
@@ -333,7 +339,7 @@ namespace Dalvatec.WMVHelper
                     }
 
             }
-            else if(sourceFilePath.EndsWith(".wmv"))
+            else if(sourceFilePath.ToLower().EndsWith(".wmv"))
             {
                 myItem.Url = sourceFilePath;
                 // ErrorCheck turns the reader's "ERROR:" strings into empty text, so a failed

@@ -180,6 +180,9 @@ namespace Dalvatec.WMVHelper
 					if (IsThumbnailException(tp.SourceMediaFilePath) == true)
 					{
 						CreateImageThumbnail(tp);
+
+						// the list UI is told of a title card too
+						OnThumbnailAlert(new ThumbnailEventArgs(tp.ThumbnailTargetFilePath));
 					}
 					else
 					{

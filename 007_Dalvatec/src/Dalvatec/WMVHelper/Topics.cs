@@ -43,8 +43,8 @@ namespace Dalvatec.WMVHelper
         private const string WILDCARD_PHRASE_FILE = "clipShow_WildcardPhrase.xml";
         private const string CONGUGATE_PHRASE_FILE = "clipShow_Congugate.xml";
         /// <summary>
-        /// These are compared against lowercased words, so capitalised entries such as the weekday
-        /// names never match.
+        /// These are compared in lower case with lowercased words, so capitalised entries such as
+        /// the weekday names match too.
         /// </summary>
         private string[] NoiseWords = {
                                         "a",
@@ -482,8 +482,8 @@ namespace Dalvatec.WMVHelper
                     }
                     else
                     {
-                        // Each later item adds only 1, however many of its fields matched.
-                        masterResult[key].TopicCount++;
+                        // Each later item adds its own first-pass count, as the first item did.
+                        masterResult[key].TopicCount += firstPass[key].TopicCount;
                     }
                 }
             }
@@ -597,7 +597,7 @@ namespace Dalvatec.WMVHelper
 
             foreach (string tag in NoiseWords)
             {
-                if (source.ToLower().Equals(tag))
+                if (source.ToLower().Equals(tag.ToLower()))
                 {
                     found = true;
                     break;
@@ -684,9 +684,8 @@ namespace Dalvatec.WMVHelper
                     // Add throws on a duplicate key. Two list entries that both match the same
                     // source would collide.
                     localResult.Add(phrase, 1);
-                    // Each replace starts again from the original source, so only the last matched
-                    // phrase is removed from the remainder.
-                    remainder = source.Replace(phrase, "");
+                    // Each replace works on the remainder, so every matched phrase is removed.
+                    remainder = remainder.Replace(phrase, "");
                 }
             }
 
@@ -714,7 +713,7 @@ namespace Dalvatec.WMVHelper
                             {
                                 localResult.Add(additional, 1);
                             }
-                            remainder = source.Replace(string.Format("{0} {1}", localSource[i-1], localSource[i]), "");
+                            remainder = remainder.Replace(string.Format("{0} {1}", localSource[i-1], localSource[i]), "");
                             break;
                         }
                     }
@@ -736,7 +735,7 @@ namespace Dalvatec.WMVHelper
                             {
                                 localResult.Add(additional, 1);
                             }
-                            remainder = source.Replace(string.Format("{0} {1}", localSource[i], localSource[i + 1]), "");
+                            remainder = remainder.Replace(string.Format("{0} {1}", localSource[i], localSource[i + 1]), "");
                             break;
                         }
                     }
@@ -768,33 +767,33 @@ namespace Dalvatec.WMVHelper
                     catch (FormatException)
                     {
                         //In form format exception
-                        //Check for Right parens to complete
-                        if (phrase.EndsWith(")"))
+                        //Check for Right parens to complete (Scrubber has already taken it off phrase)
+                        if (remain.EndsWith(")") || phrase.EndsWith(")"))
                         {
-                            compoundPhrase = compoundPhrase + " " + phrase.Substring(0, phrase.Length - 1);
+                            compoundPhrase = (compoundPhrase + " " + phrase.TrimEnd(')')).Trim().TrimStart('(');
                             if (localResult.ContainsKey(compoundPhrase))
                             {
-                                localResult[remain] = localResult[remain] + 1;
+                                localResult[compoundPhrase] = localResult[compoundPhrase] + 1;
                             }
                             else
                             {
                                 localResult.Add(compoundPhrase, 1);
                             }
-                            // Break ends the whole word loop, so any words after a closing
-                            // parenthesis or inside a parenthesised group are never examined.
-                            break;
+                            // The group is done; the words after it are examined on their own.
+                            compoundPhrase = "";
+                            continue;
                         }
                         if (compoundPhrase.Length > 0)
                         {
                             compoundPhrase = compoundPhrase + " " + phrase;
-                            break;
+                            continue;
                         }
                         else
                         {
                             if (phrase.StartsWith("("))
                             {
                                 compoundPhrase = phrase.Substring(1, phrase.Length - 1);
-                                break;
+                                continue;
                             }
                             // Single-character words are ignored.
                             if (phrase.Length > 1)
