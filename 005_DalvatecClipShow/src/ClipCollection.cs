@@ -127,7 +127,8 @@ namespace Dalvatec.ClipShow
             // before the try, so the exception reaches the caller.
             StringBuilder sb = new StringBuilder();
             sb.AppendFormat("<asx version=\"1.0\">");
-            sb.AppendFormat("<title>{0}</title>", _channelName);
+            // Text is escaped, so names with &, < or > still give a well-formed playlist.
+            sb.AppendFormat("<title>{0}</title>", System.Security.SecurityElement.Escape(_channelName));
             ClipItem item = (ClipItem)this.Items[0];
             String thumbUrl = "";
             foreach (MediaMetaData mmd in item.MediaItems)
@@ -141,7 +142,7 @@ namespace Dalvatec.ClipShow
                         thumbUrl = mmd.ThumbnailUrl;
                     }
                 }
-                sb.AppendFormat("<entry><title>{0}</title><ref href=\"{1}\"/><author>{2}</author></entry>", mmd.Title, mmd.Url, mmd.Author);
+                sb.AppendFormat("<entry><title>{0}</title><ref href=\"{1}\"/><author>{2}</author></entry>", System.Security.SecurityElement.Escape(mmd.Title), System.Security.SecurityElement.Escape(mmd.Url), System.Security.SecurityElement.Escape(mmd.Author));
             }
             sb.AppendFormat("</asx>");
             // Failures are written to the event log, not thrown. If no item had a thumbnail,
@@ -150,9 +151,10 @@ namespace Dalvatec.ClipShow
             try
             {
                 String razzleFile = String.Format(@"{0}\{1}.asx", destinationFilePath, _channelName);
-                TextWriter tw = new StreamWriter(razzleFile);
-                tw.Write(sb.ToString());
-                tw.Close();
+                using (TextWriter tw = new StreamWriter(razzleFile))
+                {
+                    tw.Write(sb.ToString());
+                }
                 String thumbName = String.Format(@"{0}\{1}.jpg", destinationFilePath, _channelName);
                 File.Copy(thumbUrl, thumbName);
             }

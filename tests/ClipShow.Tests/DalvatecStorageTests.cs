@@ -86,6 +86,7 @@ namespace ClipShow.Tests
             ClipCollection playlist = new ClipCollection { Name = "summer " + Guid.NewGuid().ToString("N") };
             ClipItem item = new ClipItem { Name = "summer" };
             item.MediaItems.Add(Clip("pool"));
+            ((MediaMetaData)item.MediaItems[0]).Title = "Sun & <sand>";
             item.MediaItems.Add(Clip("lake"));
             playlist.Items.Add(item);
 
@@ -103,6 +104,7 @@ namespace ClipShow.Tests
                 string text = File.ReadAllText(asx);
                 Assert.Contains("<title>" + playlist.Name + "</title>", text);
                 Assert.Contains("<ref href=\"" + ((MediaMetaData)item.MediaItems[1]).Url + "\"/>", text);
+                Assert.Contains("<title>Sun &amp; &lt;sand&gt;</title>", text);
                 Assert.Equal("jpg of pool", File.ReadAllText(Path.ChangeExtension(asx, ".jpg")));
             }
             finally
