@@ -175,6 +175,8 @@ namespace ClipShow.Tests
         {
             ClipShowMetadata clip = new ClipShowMetadata { Title = "(Lake Tahoe) hike 20070304123456", Description = "", Url = Path.Combine(_videos, "lake.wmv") };
             Assert.Equal("Lake Tahoe;hike;lake", new Topics().BuildSingleTopic(clip));
+            clip.Title = "(Christmas 2008) Beach";
+            Assert.Equal("Christmas;Beach;lake", new Topics().BuildSingleTopic(clip));
         }
     }
 }

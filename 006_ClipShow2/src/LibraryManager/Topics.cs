@@ -517,6 +517,21 @@ namespace ClipShow2.LibraryManager
                         }
                     }
                 }
+
+                // A number or noise word that ends a group is dropped like any other, and still
+                // closes the group.
+                if (comboName.Length > 0 && phrase.EndsWith(")"))
+                {
+                    if (result.ContainsKey(comboName))
+                    {
+                        result[comboName] += 1;
+                    }
+                    else
+                    {
+                        result.Add(comboName, 1);
+                    }
+                    comboName = "";
+                }
             }
 
             return result;
