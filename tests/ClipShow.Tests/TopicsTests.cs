@@ -41,6 +41,7 @@ namespace ClipShow.Tests
         public void GroupInParenthesesIsOneTopicAndTheWordsAfterItCount()
         {
             Assert.Equal("Lake Tahoe;hike;Monterey;beach", new Topics().BuildSingleTopic(Item("(Lake Tahoe) hike, (Monterey) beach", "", "1")));
+            Assert.Equal("Christmas;Beach", new Topics().BuildSingleTopic(Item("(Christmas 2008) Beach", "", "1")));
         }
 
         [Fact]

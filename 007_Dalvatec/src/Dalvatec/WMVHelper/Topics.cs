@@ -810,6 +810,20 @@ namespace Dalvatec.WMVHelper
                         }
                     }
                 }
+                // A number or noise word that ends a group is dropped like any other, and still
+                // closes the group.
+                if (compoundPhrase.Length > 0 && remain.EndsWith(")"))
+                {
+                    if (localResult.ContainsKey(compoundPhrase))
+                    {
+                        localResult[compoundPhrase] = localResult[compoundPhrase] + 1;
+                    }
+                    else
+                    {
+                        localResult.Add(compoundPhrase, 1);
+                    }
+                    compoundPhrase = "";
+                }
             }
             return localResult;
         }
