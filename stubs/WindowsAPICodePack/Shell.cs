@@ -10,7 +10,7 @@ using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 
 namespace Microsoft.WindowsAPICodePack.Shell
 {
-    public abstract class ShellObject
+    public abstract class ShellObject : IDisposable
     {
         private readonly ShellProperties _properties = new ShellProperties();
 
@@ -23,6 +23,11 @@ namespace Microsoft.WindowsAPICodePack.Shell
         public static ShellObject FromParsingName(string parsingName)
         {
             return new NonFileSystemKnownFolder();
+        }
+
+        /// <summary>The shell's native object is not rebuilt here: there is nothing to release.</summary>
+        public void Dispose()
+        {
         }
     }
 

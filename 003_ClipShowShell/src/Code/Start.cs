@@ -119,7 +119,7 @@ namespace ClipShowShell.Code
                     try
                     {
 
-                        Microsoft.WindowsAPICodePack.Shell.ShellFile tempShellFile = Microsoft.WindowsAPICodePack.Shell.ShellFile.FromFilePath(mItem.Url);
+                        using (Microsoft.WindowsAPICodePack.Shell.ShellFile tempShellFile = Microsoft.WindowsAPICodePack.Shell.ShellFile.FromFilePath(mItem.Url))
                         using (System.Drawing.Bitmap img = tempShellFile.Thumbnail.Bitmap)
                         {
                             img.Save(mItem.ThumbnailUrl.Replace('\\', System.IO.Path.DirectorySeparatorChar));

@@ -44,7 +44,7 @@ namespace ClipShowShell.Code
                     try
                     {
                         // Bitmap.Save hands its path to GDI+ unmapped, so it gets this platform's separators.
-                        ShellFile myfile = ShellFile.FromFilePath(cm.Url);
+                        using (ShellFile myfile = ShellFile.FromFilePath(cm.Url))
                         using (Bitmap img = myfile.Thumbnail.Bitmap)
                         {
                             img.Save(cm.ThumbnailUrl.Replace('\\', Path.DirectorySeparatorChar));
@@ -66,7 +66,7 @@ namespace ClipShowShell.Code
                             cmg.IsTempThumbnail = true;
                             try
                             {
-                                ShellFile myfile = ShellFile.FromFilePath(cmg.Url);
+                                using (ShellFile myfile = ShellFile.FromFilePath(cmg.Url))
                                 using (Bitmap img = myfile.Thumbnail.Bitmap)
                                 {
                                     img.Save(cmg.ThumbnailUrl.Replace('\\', Path.DirectorySeparatorChar));
