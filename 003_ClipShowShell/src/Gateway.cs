@@ -12,7 +12,7 @@ namespace ClipShowShell
 	/// Add-in entry point. Launch opens the browsing page in a new page session; Initialize and
 	/// Uninitialize do nothing.
 	/// </summary>
-	public partial class Gateway : IAddInModule, IAddInEntryPoint
+	public class Gateway : IAddInModule, IAddInEntryPoint
 	{
 		private static Microsoft.MediaCenter.Hosting.HistoryOrientedPageSession s_session;
 

@@ -64,16 +64,6 @@ namespace AsfFormat
         private static readonly Guid ExtendedContentDescription = new Guid("D2D0A440-E307-11D2-97F0-00A0C95EA850");
         private static readonly string[] ContentFields = { "Title", "Author", "Copyright", "Description", "Rating" };
 
-        /// <summary>True when the file starts with an ASF header object.</summary>
-        public static bool IsAsf(string path)
-        {
-            using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-            {
-                byte[] guid = new byte[16];
-                return fs.Read(guid, 0, 16) == 16 && new Guid(guid) == HeaderObject;
-            }
-        }
-
         /// <summary>
         /// The attributes of the file's header by name; Duration is the play time less the preroll,
         /// in 100 ns units. Throws InvalidDataException when the file is not ASF.

@@ -18,7 +18,7 @@ namespace ClipShowShell.Code {
     /// month timeline and the playlist queue. Commands are fired to tell bound UI when each of
     /// these changes.
     /// </summary>
-    public partial class BrowserShell : ModelItem {
+    public class BrowserShell : ModelItem {
         /// <summary>
         /// Lists with more items than this are cached by year or month.
         /// </summary>

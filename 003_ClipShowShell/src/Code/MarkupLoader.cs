@@ -10,7 +10,7 @@ using Microsoft.MediaCenter.UI;
 
 namespace ClipShowShell.Code
 {
-	public partial class MarkupLoader : ModelItem
+	public class MarkupLoader : ModelItem
 	{
 		/// <summary>
 		/// With no session, Start only writes a debug line and never navigates.

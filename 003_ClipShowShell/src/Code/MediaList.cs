@@ -3,7 +3,7 @@ using ClipShow2.MediaTypes;
 
 namespace ClipShowShell.Code
 {
-	public partial class MediaList : VirtualList
+	public class MediaList : VirtualList
 	{
 		private ArrayListDataSet _sourceList;
 

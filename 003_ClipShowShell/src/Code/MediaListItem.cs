@@ -13,7 +13,7 @@ using ClipShow2.MediaTypes;
 
 namespace ClipShowShell.Code
 {
-	public partial class MediaListItem : ModelItem
+	public class MediaListItem : ModelItem
 	{
 		private ClipShowMetadata _sourceItem;
 
