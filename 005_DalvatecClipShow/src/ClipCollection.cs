@@ -150,8 +150,8 @@ namespace Dalvatec.ClipShow
             // existing .jpg.
             try
             {
-                String razzleFile = String.Format(@"{0}\{1}.asx", destinationFilePath, _channelName);
-                using (TextWriter tw = new StreamWriter(razzleFile))
+                String asxFile = String.Format(@"{0}\{1}.asx", destinationFilePath, _channelName);
+                using (TextWriter tw = new StreamWriter(asxFile))
                 {
                     tw.Write(sb.ToString());
                 }

@@ -157,12 +157,12 @@ namespace Dalvatec.ClipShow
                 {
                     string catalogFile = storedCatalogs[i];
 
-                    DateTime x = System.DateTime.Now;
+                    DateTime now = System.DateTime.Now;
 
                     TimeSpan ts;
                     try
                     {
-                        ts = x.Subtract(System.IO.File.GetLastWriteTime(catalogFile));
+                        ts = now.Subtract(System.IO.File.GetLastWriteTime(catalogFile));
 
                         if (ts.Days > 1)
                         {
