@@ -100,8 +100,7 @@ namespace Dalvatec.ClipShow
                     XmlSerializer serializer = new XmlSerializer(typeof(ThumbnailWork));
                     using (FileStream sr = new FileStream(targetFilePath, FileMode.Open))
                     {
-                        ThumbnailWork result = (ThumbnailWork)serializer.Deserialize(sr);
-                        return result;
+                        return (ThumbnailWork)serializer.Deserialize(sr);
                     }
                 }
                 else
@@ -129,8 +128,7 @@ namespace Dalvatec.ClipShow
                     XmlSerializer serializer = new XmlSerializer(typeof(Settings));
                     using (FileStream sr = new FileStream(targetFilePath, FileMode.Open))
                     {
-                        Settings result = (Settings)serializer.Deserialize(sr);
-                        return result;
+                        return (Settings)serializer.Deserialize(sr);
                     }
                 }
                 else
@@ -281,8 +279,7 @@ namespace Dalvatec.ClipShow
             XmlSerializer serializer = new XmlSerializer(typeof(ClipShowContent));
             using (FileStream sr = new FileStream(sourceFilePath, FileMode.Open))
             {
-                ClipShowContent result = (ClipShowContent)serializer.Deserialize(sr);
-                return result;
+                return (ClipShowContent)serializer.Deserialize(sr);
             }
         }
         /// <summary>
@@ -313,8 +310,7 @@ namespace Dalvatec.ClipShow
                     XmlSerializer serializer = new XmlSerializer(typeof(ClipShowContent));
                     using (FileStream sr = new FileStream(targetFilePath, FileMode.Open))
                     {
-                        ClipShowContent result = (ClipShowContent)serializer.Deserialize(sr);
-                        return result;
+                        return (ClipShowContent)serializer.Deserialize(sr);
                     }
                 }
                 catch
@@ -345,8 +341,7 @@ namespace Dalvatec.ClipShow
                 XmlSerializer serializer = new XmlSerializer(typeof(String[]));
                 using (FileStream sr = new FileStream(targetFileName, FileMode.Open))
                 {
-                    String[] result = (String[])serializer.Deserialize(sr);
-                    return result;
+                    return (String[])serializer.Deserialize(sr);
                 }
             }
             catch
@@ -369,8 +364,7 @@ namespace Dalvatec.ClipShow
                 string channelFile = storedChannels[i];
                 try
                 {
-                    ClipCollection cc = GetClipCollection(channelFile);
-                    channels.Add(cc);
+                    channels.Add(GetClipCollection(channelFile));
                 }
                 catch (SystemException ex)
                 {
@@ -471,29 +465,24 @@ namespace Dalvatec.ClipShow
         }
         public String GetPlaylistDir()
         {
-            String resourceDir = String.Format(@"{0}\{1}", GetApplicationSettingsDir(), PLAYLIST_DIR);
-            return resourceDir;
+            return String.Format(@"{0}\{1}", GetApplicationSettingsDir(), PLAYLIST_DIR);
         }
         public String GetThumbnailDir()
         {
-            String resourceDir = String.Format(@"{0}\{1}", GetApplicationSettingsDir(), THUMBNAIL_DIR);
-            return resourceDir;
+            return String.Format(@"{0}\{1}", GetApplicationSettingsDir(), THUMBNAIL_DIR);
         }
         public String GetTagSettingsDir()
         {
-            String resourceDir = String.Format(@"{0}\{1}", GetApplicationSettingsDir(), TAGS_DIR);
-            return resourceDir;
+            return String.Format(@"{0}\{1}", GetApplicationSettingsDir(), TAGS_DIR);
         }
         private String GetLibraryDir()
         {
-            String resourceDir = String.Format(@"{0}\{1}", GetApplicationSettingsDir(), MEDIALIB_DIR);
-            return resourceDir;
+            return String.Format(@"{0}\{1}", GetApplicationSettingsDir(), MEDIALIB_DIR);
         }
         private String GetApplicationSettingsDir()
         {
             // CommonApplicationData is shared by all users of the machine, not kept per user.
-            String resourceDir = String.Format(@"{0}\{1}", Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), APP_WORK_DIR);
-            return resourceDir;
+            return String.Format(@"{0}\{1}", Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), APP_WORK_DIR);
         }
         /// <summary>
         /// Must stay in step with the name pattern in PersistMediaLibrary. It does not check that
