@@ -100,7 +100,7 @@ namespace Dalvatec.WMVHelper
             {
                 try
                 {
-                    Storage localWork = new Storage();
+                    Storage localStorage = new Storage();
                     // Listeners receive "THUMB_COUNT:n" before any per-item thumbnail events, so
                     // they can size progress displays from it.
                     ReaderEventArgs reA = new ReaderEventArgs(string.Format("THUMB_COUNT:{0}", _thumbNailWork.ThumbNailPayload.Count));
@@ -109,13 +109,13 @@ namespace Dalvatec.WMVHelper
                     System.Windows.Media.MediaPlayer player = new System.Windows.Media.MediaPlayer();
                     Thumbnail autoThumb = new Thumbnail(_thumbNailWork.ThumbNailPayload, player);
                     autoThumb.ThumbnailAlert += new ThumbnailEventHandler(ThumbnailAlert);
-                    // A false result means nothing was queued, so the persisted work object is
+                    // A false result means every job was done, so the persisted work object is
                     // removed rather than left to be replayed.
-                    bool queuedSuccessfully = autoThumb.BuildThumbnails(extractThumbnails);
-                    if (queuedSuccessfully == false)
+                    bool limitReached = autoThumb.BuildThumbnails(extractThumbnails);
+                    if (limitReached == false)
                     {
                         //No jobs were done - so remove work object
-                        localWork.RemoveThumbnailWork();
+                        localStorage.RemoveThumbnailWork();
                     }
 
                 }
@@ -388,8 +388,8 @@ namespace Dalvatec.WMVHelper
             string[] baseThumbUrl = myItem.Url.Split(new char[] { '\\' });
             // Folder separators and the drive colon become underscores to make one flat, unique
             // file name. "C:\Videos\a.wmv" becomes "C__Videos_a.jpg" in the thumbnail directory.
-            string filename = Path.GetDirectoryName(myItem.Url).Replace("\\", "_");
-            string thumbUrl = string.Format("{0}\\{1}_{2}.jpg", localStorage.GetThumbnailDir(), filename.Replace(":", "_"), Path.GetFileNameWithoutExtension(myItem.Url));
+            string flatDirectory = Path.GetDirectoryName(myItem.Url).Replace("\\", "_");
+            string thumbUrl = string.Format("{0}\\{1}_{2}.jpg", localStorage.GetThumbnailDir(), flatDirectory.Replace(":", "_"), Path.GetFileNameWithoutExtension(myItem.Url));
             //Only add if file doesn't already exist - Other indexing channels may have already built it.
             if (!File.Exists(thumbUrl))
             {
