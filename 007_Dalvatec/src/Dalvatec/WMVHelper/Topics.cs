@@ -427,19 +427,19 @@ namespace Dalvatec.WMVHelper
             //Sort by date
             foreach (MediaMetaData item in content.MediaItems)
             {
-                string year = string.Format("{0}:{1}", item.CreationDateTime.Year, item.CreationDateTime.Month);
-                if(!timelineItems.ContainsKey(year))
+                string yearMonth = string.Format("{0}:{1}", item.CreationDateTime.Year, item.CreationDateTime.Month);
+                if(!timelineItems.ContainsKey(yearMonth))
                 {
                     TimelineMetaData localItem = new TimelineMetaData();
                     
                     localItem.MediaMonth = item.CreationDateTime.Month;
                     localItem.MediaYear  = item.CreationDateTime.Year;
                     localItem.TimelineMediaItems.Add(item);
-                    timelineItems.Add(year, localItem);
+                    timelineItems.Add(yearMonth, localItem);
                 }
                 else
                 {
-                    timelineItems[year].TimelineMediaItems.Add(item);
+                    timelineItems[yearMonth].TimelineMediaItems.Add(item);
                 }
             }
 
@@ -569,10 +569,10 @@ namespace Dalvatec.WMVHelper
         /// </summary>
         private long MediaCount(ClipShowContent source, string keywords)
         {
-            string[] localSource = keywords.Split(';');
+            string[] keywordList = keywords.Split(';');
             long localCount = 0;
 
-            foreach(string keyword in localSource)
+            foreach(string keyword in keywordList)
             {
                 foreach(MediaMetaData item in source.MediaItems)
                 {
@@ -745,9 +745,9 @@ namespace Dalvatec.WMVHelper
 
 
           
-            string[] title = remainder.Split(delimeter);
+            string[] words = remainder.Split(delimeter);
             string compoundPhrase = "";
-            foreach (string remain in title)
+            foreach (string remain in words)
             {
                 string phrase = Scrubber(remain);
                 //Noise filter
