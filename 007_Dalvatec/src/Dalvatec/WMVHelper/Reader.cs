@@ -385,7 +385,6 @@ namespace Dalvatec.WMVHelper
 
             //Queue thumb work and build thumbnail url.
 
-            string[] baseThumbUrl = myItem.Url.Split(new char[] { '\\' });
             // Folder separators and the drive colon become underscores to make one flat, unique
             // file name. "C:\Videos\a.wmv" becomes "C__Videos_a.jpg" in the thumbnail directory.
             string flatDirectory = Path.GetDirectoryName(myItem.Url).Replace("\\", "_");
