@@ -84,14 +84,14 @@ namespace ClipShow2.Storage
             try
             {
                 RegistryKey checkKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows Home Server\Transport\Server");
-                string targetDir = "";
+                string srvName = "";
                 if (checkKey != null)
                 {
-                    targetDir = (string)checkKey.GetValue("Name");
+                    srvName = (string)checkKey.GetValue("Name");
                     checkKey.Close();
                 }
                 
-                return targetDir;
+                return srvName;
             }
             catch
             {
