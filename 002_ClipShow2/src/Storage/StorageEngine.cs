@@ -312,23 +312,20 @@ namespace ClipShow2.Storage
 
 		public static string GetThumbnailDir()
 		{
-			string result = string.Format(@"{0}\{1}", GetUserProfileDir(), THUMBNAIL_DIR);
-			return result;
+			return string.Format(@"{0}\{1}", GetUserProfileDir(), THUMBNAIL_DIR);
 		}
 
 
 
 		public static string GetTagSettingsDir()
 		{
-			string result = string.Format(@"{0}\{1}", GetUserProfileDir(), TAGS_DIR);
-			return result;
+			return string.Format(@"{0}\{1}", GetUserProfileDir(), TAGS_DIR);
 		}
 
         private static string GetLibraryDir()
         {
 
-            string result = string.Format(@"{0}\{1}", GetUserProfileDir(), MEDIALIB_DIR);
-            return result;
+            return string.Format(@"{0}\{1}", GetUserProfileDir(), MEDIALIB_DIR);
 
         }
 
@@ -336,14 +333,12 @@ namespace ClipShow2.Storage
 		private static string GetApplicationSettingsDir()
 		{
 			
-			string result = string.Format(@"{0}\{1}", Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), APP_WORK_DIR);
-			return result;
+			return string.Format(@"{0}\{1}", Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), APP_WORK_DIR);
 		}
 
 		private static string GetUserProfileDir()
 		{
-			string result = string.Format(@"{0}\{1}", GetApplicationSettingsDir(), UserName());
-			return result;
+			return string.Format(@"{0}\{1}", GetApplicationSettingsDir(), UserName());
 		}
 
 
@@ -354,9 +349,7 @@ namespace ClipShow2.Storage
         public static string MediaLibraryPath(string contentLibName)
         {
 
-            string result = string.Format(@"{0}\{1}.xml", GetLibraryDir(), contentLibName);
-            
-            return result;
+            return string.Format(@"{0}\{1}.xml", GetLibraryDir(), contentLibName);
         }
 
 	}
