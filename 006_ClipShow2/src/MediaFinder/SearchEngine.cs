@@ -319,25 +319,25 @@ namespace ClipShow2.MediaFinder
                             // scoped to its video path. Backslashes become '/' to form a file:
                             // URL, and single quotes are doubled so the path stays inside the SQL
                             // string literal.
-                            string sql2b = string.Format("SELECT {0} FROM {1}.SystemIndex {2} AND SCOPE='file:{3}'",
+                            string whsSql = string.Format("SELECT {0} FROM {1}.SystemIndex {2} AND SCOPE='file:{3}'",
                                                   WDS_SEARCH_COLUMNS,
                                                   WHSName,
                                                   sql2.Substring(sql2.IndexOf("WHERE ")),
                                                   WHSVideoSrc.Replace("\\", "/").Replace("'", "''"));
-                            OleDbDataReader reader2b = ExecuteReader(sql2b);
-                            while (reader2b.Read())
+                            OleDbDataReader whsReader = ExecuteReader(whsSql);
+                            while (whsReader.Read())
                             {
-                                Uri fileToIndex = new Uri(reader2b.GetString(0));
+                                Uri fileToIndex = new Uri(whsReader.GetString(0));
                                 if (!Path.GetExtension(fileToIndex.LocalPath).Equals(".asx"))
                                 {
                                     if (File.Exists(fileToIndex.LocalPath))
                                     {
-                                        ClipShowMetadata metadata = ExtractFromWDS(fileToIndex.LocalPath, reader2b);
+                                        ClipShowMetadata metadata = ExtractFromWDS(fileToIndex.LocalPath, whsReader);
                                         contentLibrary.MediaItems.Add(metadata);
                                     }
                                 }
                             }
-                            reader2b.Close();
+                            whsReader.Close();
                             _connection.Close();
                         }
                         catch (SystemException syerr)
@@ -383,7 +383,7 @@ namespace ClipShow2.MediaFinder
                                     {
                                         ShellProperties props3 = shellObj3.Properties;
                                         string clipsrc = (string)props3.GetProperty("System.ParsingPath").ValueAsObject;
-                                        string sql3hg = string.Format("SELECT {0} FROM {1}.SystemIndex {2} AND SCOPE='file:{3}'",
+                                        string homegroupSql = string.Format("SELECT {0} FROM {1}.SystemIndex {2} AND SCOPE='file:{3}'",
                                                               WDS_SEARCH_COLUMNS,
                                                               svr_name,
                                                               sql.Substring(sql.IndexOf("WHERE ")),
@@ -392,20 +392,20 @@ namespace ClipShow2.MediaFinder
                                         // unreachable location does not stop the others.
                                         try
                                         {
-                                            OleDbDataReader reader3hg = ExecuteReader(sql3hg);
-                                            while (reader3hg.Read())
+                                            OleDbDataReader homegroupReader = ExecuteReader(homegroupSql);
+                                            while (homegroupReader.Read())
                                             {
-                                                Uri fileToIndex = new Uri(reader3hg.GetString(0));
+                                                Uri fileToIndex = new Uri(homegroupReader.GetString(0));
                                                 if (!Path.GetExtension(fileToIndex.LocalPath).Equals(".asx"))
                                                 {
                                                     if (File.Exists(fileToIndex.LocalPath))
                                                     {
-                                                        ClipShowMetadata metadata = ExtractFromWDS(fileToIndex.LocalPath, reader3hg);
+                                                        ClipShowMetadata metadata = ExtractFromWDS(fileToIndex.LocalPath, homegroupReader);
                                                         contentLibrary.MediaItems.Add(metadata);
                                                     }
                                                 }
                                             }
-                                            reader3hg.Close();
+                                            homegroupReader.Close();
                                             _connection.Close();
                                         }
                                         catch (SystemException syerr)
@@ -492,25 +492,25 @@ namespace ClipShow2.MediaFinder
                             string sql2 = queryMgr2.GenerateSQLFromUserQuery("* ext:(.mp4 OR .m4a OR .3gp OR .3g2 OR .aac OR .avi OR .m2t OR .m2ts OR .mts OR .wmv) store:file");
                             string WHSName = StorageEngine.GetSettings().WHSName;
                             string WHSVideoSrc = StorageEngine.GetSettings().WHSVideoPath;
-                            string sql2b = string.Format("SELECT {0} FROM {1}.SystemIndex {2} AND SCOPE='file:{3}'",
+                            string whsSql = string.Format("SELECT {0} FROM {1}.SystemIndex {2} AND SCOPE='file:{3}'",
                                                   WDS_SEARCH_COLUMNS,
                                                   WHSName,
                                                   sql2.Substring(sql2.IndexOf("WHERE ")),
                                                   WHSVideoSrc.Replace("\\", "/").Replace("'", "''"));
-                            OleDbDataReader reader2b = ExecuteReader(sql2b);
-                            while (reader2b.Read())
+                            OleDbDataReader whsReader = ExecuteReader(whsSql);
+                            while (whsReader.Read())
                             {
-                                Uri fileToIndex = new Uri(reader2b.GetString(0));
+                                Uri fileToIndex = new Uri(whsReader.GetString(0));
                                 if (!Path.GetExtension(fileToIndex.LocalPath).Equals(".asx"))
                                 {
                                     if (File.Exists(fileToIndex.LocalPath))
                                     {
-                                        ClipShowMetadata metadata = ExtractFromWDS(fileToIndex.LocalPath, reader2b);
+                                        ClipShowMetadata metadata = ExtractFromWDS(fileToIndex.LocalPath, whsReader);
                                         contentLibrary.MediaItems.Add(metadata);
                                     }
                                 }
                             }
-                            reader2b.Close();
+                            whsReader.Close();
                             _connection.Close();
                         }
                     } //IncludeWindowsHomeServer
@@ -552,27 +552,27 @@ namespace ClipShow2.MediaFinder
                                         // Same remote query shape as the home server query: the
                                         // reused WHERE clause plus a SCOPE restricted to this
                                         // homegroup Videos location.
-                                        string sql3hg = string.Format("SELECT {0} FROM {1}.SystemIndex {2} AND SCOPE='file:{3}'",
+                                        string homegroupSql = string.Format("SELECT {0} FROM {1}.SystemIndex {2} AND SCOPE='file:{3}'",
                                                               WDS_SEARCH_COLUMNS,
                                                               svr_name,
                                                               sql.Substring(sql.IndexOf("WHERE ")),
                                                               clipsrc.Replace("\\", "/").Replace("'", "''"));
                                         try
                                         {
-                                            OleDbDataReader reader3hg = ExecuteReader(sql3hg);
-                                            while (reader3hg.Read())
+                                            OleDbDataReader homegroupReader = ExecuteReader(homegroupSql);
+                                            while (homegroupReader.Read())
                                             {
-                                                Uri fileToIndex = new Uri(reader3hg.GetString(0));
+                                                Uri fileToIndex = new Uri(homegroupReader.GetString(0));
                                                 if (!Path.GetExtension(fileToIndex.LocalPath).Equals(".asx"))
                                                 {
                                                     if (File.Exists(fileToIndex.LocalPath))
                                                     {
-                                                        ClipShowMetadata metadata = ExtractFromWDS(fileToIndex.LocalPath, reader3hg);
+                                                        ClipShowMetadata metadata = ExtractFromWDS(fileToIndex.LocalPath, homegroupReader);
                                                         contentLibrary.MediaItems.Add(metadata);
                                                     }
                                                 }
                                             }
-                                            reader3hg.Close();
+                                            homegroupReader.Close();
                                             _connection.Close();
                                         }
                                         catch
