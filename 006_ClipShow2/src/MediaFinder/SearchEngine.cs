@@ -362,7 +362,7 @@ namespace ClipShow2.MediaFinder
                         string itemtype = (string)props.GetProperty("System.KindText").ValueAsObject;
                         if (itemtype.Equals("Folder"))
                         {
-                            ShellContainer i = shellObj as ShellContainer;
+                            ShellContainer memberFolder = shellObj as ShellContainer;
 
                             string displayName = (string)props.GetProperty("System.ItemName").ValueAsObject;
                             int pos = displayName.IndexOf('(');
@@ -372,14 +372,14 @@ namespace ClipShow2.MediaFinder
                             string svr_name = displayName.Substring(pos+1, displayName.Length - pos - 2).Trim();
 
                             //Homegroup Users
-                            foreach (ShellObject shellObj2 in i)
+                            foreach (ShellObject shellObj2 in memberFolder)
                             {
                                 ShellProperties props2 = shellObj2.Properties;
                                 string fileName = (string)props2.GetProperty("System.FileName").ValueAsObject;
                                 if (fileName.Equals("Videos"))
                                 {
-                                    ShellContainer i2 = shellObj2 as ShellContainer;
-                                    foreach (ShellObject shellObj3 in i2)
+                                    ShellContainer videosFolder = shellObj2 as ShellContainer;
+                                    foreach (ShellObject shellObj3 in videosFolder)
                                     {
                                         ShellProperties props3 = shellObj3.Properties;
                                         string clipsrc = (string)props3.GetProperty("System.ParsingPath").ValueAsObject;
@@ -531,21 +531,21 @@ namespace ClipShow2.MediaFinder
                         string itemtype = (string)props.GetProperty("System.KindText").ValueAsObject;
                         if (itemtype.Equals("Folder"))
                         {
-                            ShellContainer i = shellObj as ShellContainer;
+                            ShellContainer memberFolder = shellObj as ShellContainer;
 
                             string displayName = (string)props.GetProperty("System.ItemName").ValueAsObject;
                             int pos = displayName.IndexOf('(');
                             string svr_name = displayName.Substring(pos + 1, displayName.Length - pos - 2).Trim();
 
                             //Homegroup Users
-                            foreach (ShellObject shellObj2 in i)
+                            foreach (ShellObject shellObj2 in memberFolder)
                             {
                                 ShellProperties props2 = shellObj2.Properties;
                                 string fileName = (string)props2.GetProperty("System.FileName").ValueAsObject;
                                 if (fileName.Equals("Videos"))
                                 {
-                                    ShellContainer i2 = shellObj2 as ShellContainer;
-                                    foreach (ShellObject shellObj3 in i2)
+                                    ShellContainer videosFolder = shellObj2 as ShellContainer;
+                                    foreach (ShellObject shellObj3 in videosFolder)
                                     {
                                         ShellProperties props3 = shellObj3.Properties;
                                         string clipsrc = (string)props3.GetProperty("System.ParsingPath").ValueAsObject;
