@@ -74,8 +74,8 @@ namespace ClipShow2.MediaFinder
                 // System.Media.Duration is stored in 100-nanosecond units, so dividing by 10000
                 // gives milliseconds. For example, 50,000,000 becomes 5000 ms. A null or
                 // non-decimal value leaves -1, which FindGroupings leaves out of group totals.
-                decimal durMicroSec = (decimal)reader.GetValue(1);
-                metadata.Duration = Convert.ToInt64(durMicroSec) / 10000;
+                decimal durTicks = (decimal)reader.GetValue(1);
+                metadata.Duration = Convert.ToInt64(durTicks) / 10000;
             }
             catch
             {
