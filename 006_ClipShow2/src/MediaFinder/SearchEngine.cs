@@ -54,8 +54,7 @@ namespace ClipShow2.MediaFinder
             command.Connection = _connection;
             command.CommandText = query;
 
-            OleDbDataReader reader = command.ExecuteReader();
-            return reader;
+            return command.ExecuteReader();
         }
 
 
@@ -190,8 +189,7 @@ namespace ClipShow2.MediaFinder
         {
             // Items are sorted by date first, so the first item seen for each day, in this
             // comparer's order, becomes that day's principal item.
-            MediaByDateComparer dateCmp = new MediaByDateComparer();
-            source.MediaItems.Sort(dateCmp);
+            source.MediaItems.Sort(new MediaByDateComparer());
 
             Dictionary<string, ClipShowMetadata> groups = new Dictionary<string, ClipShowMetadata>();
 
@@ -244,15 +242,13 @@ namespace ClipShow2.MediaFinder
             // If neither sort option matches, the order is whatever the dictionary enumerates.
             if (StorageEngine.GetSettings().MediaSortOption.Equals(SortOptions.ByDateReverse))
             {
-                MediaByDateReverseComparer revCmp = new MediaByDateReverseComparer();
-                content.MediaItems.Sort(revCmp);
+                content.MediaItems.Sort(new MediaByDateReverseComparer());
             }
 
 
             if (StorageEngine.GetSettings().MediaSortOption.Equals(SortOptions.ByName))
             {
-                MediaByNameComparer nameCmp = new MediaByNameComparer();
-                content.MediaItems.Sort(nameCmp);
+                content.MediaItems.Sort(new MediaByNameComparer());
             }
 
 
