@@ -445,7 +445,6 @@ namespace ClipShow2.MediaFinder
         public static ClipShowContent QueryWindowsSearchAll(string contentSourceName)
         {
             ClipShowContent contentLibrary = new ClipShowContent();
-            bool group = StorageEngine.GetSettings().GroupAlikeClips;
             try
             {
 
