@@ -1258,10 +1258,10 @@ namespace ClipShowShell.Code {
                     else {
                         _transitionMediaList.Invoke();
 
-                        ArrayListDataSet keywordWork = new ArrayListDataSet();
-                        keywordWork.Add(FilterValue);
+                        ArrayListDataSet filterWork = new ArrayListDataSet();
+                        filterWork.Add(FilterValue);
 
-                        Application.DeferredInvokeOnWorkerThread(new DeferredHandler(this.PrepFilter), new DeferredHandler(this.PostFilter), keywordWork);
+                        Application.DeferredInvokeOnWorkerThread(new DeferredHandler(this.PrepFilter), new DeferredHandler(this.PostFilter), filterWork);
 
                         _currentFilter = FilterValue;
                     }
@@ -1269,10 +1269,10 @@ namespace ClipShowShell.Code {
                 else {
                     _transitionMediaList.Invoke();
 
-                    ArrayListDataSet keywordWork = new ArrayListDataSet();
-                    keywordWork.Add(FilterValue);
+                    ArrayListDataSet filterWork = new ArrayListDataSet();
+                    filterWork.Add(FilterValue);
 
-                    Application.DeferredInvokeOnWorkerThread(new DeferredHandler(this.PrepFilter), new DeferredHandler(this.PostFilter), keywordWork);
+                    Application.DeferredInvokeOnWorkerThread(new DeferredHandler(this.PrepFilter), new DeferredHandler(this.PostFilter), filterWork);
 
                     _currentFilter = FilterValue;
                 }                

@@ -20,14 +20,14 @@ namespace ClipShowShell.Code
             {
                 ClipShow2.Storage.StorageEngine.Initialize();
 
-                string tFile = ClipShow2.Storage.StorageEngine.GetThumbnailDir();
+                string thumbDir = ClipShow2.Storage.StorageEngine.GetThumbnailDir();
 
-                if (System.IO.Directory.Exists(tFile))
+                if (System.IO.Directory.Exists(thumbDir))
                 {
 
                     // Any failure while reading the cache leaves an empty array, so
                     // RandomThumbnail returns null instead of throwing.
-                    _thumbNails = System.IO.Directory.GetFiles(tFile, "*.jpg");
+                    _thumbNails = System.IO.Directory.GetFiles(thumbDir, "*.jpg");
                 }
                 else
                 {
