@@ -176,8 +176,7 @@ namespace ClipShowShell.Code {
                 Dictionary<int, MediaTimeLineYear> _timeWork = new Dictionary<int, MediaTimeLineYear>();
                 Application.DeferredInvokeOnWorkerThread(new DeferredHandler(this.PrepTimeline), new DeferredHandler(this.PostTimeline), _timeWork);
 
-                Thumbs _thumbStack = new Thumbs(eventArgs.NotifierLibrary);
-                _thumbStack.Start();
+                new Thumbs(eventArgs.NotifierLibrary).Start();
 
                 StorageEngine.PersistMediaLibrary(_filteredMediaItems);
             }
@@ -265,8 +264,7 @@ namespace ClipShowShell.Code {
             TimeSpan timeWork = new TimeSpan();
             
             foreach (ClipShowMetadata media in source) {   
-                long ticksWork = media.Duration;
-                if (!ticksWork.Equals(-1)) {
+                if (!media.Duration.Equals(-1)) {
                     if (media.IsGroupItem) {
                         timeWork += TimeSpan.FromMilliseconds(media.Duration + media.GroupDuration);
                     }
@@ -422,8 +420,7 @@ namespace ClipShowShell.Code {
                     }
                 }
 
-                TimeSpan skipTime = new TimeSpan(hour, minute, second);
-                return skipTime;
+                return new TimeSpan(hour, minute, second);
             }
             catch {
                 return new TimeSpan(0);
@@ -477,9 +474,7 @@ namespace ClipShowShell.Code {
                 searchParamWork.AppendFormat(" {0}", dateFilters);
             }
 
-            ClipShowContent targetMedia = SearchEngine.QueryWindowsSearchKeyword(searchParamWork.ToString());
-
-            return targetMedia;
+            return SearchEngine.QueryWindowsSearchKeyword(searchParamWork.ToString());
         }
 
         /// <summary>
@@ -671,7 +666,6 @@ namespace ClipShowShell.Code {
                 // The year is taken from the first Year filter in the applied list. Example: year
                 // 2008 with month 2 gives Feb 1 to Feb 29, because the end is one month later less
                 // one day.
-                int yearWork = _appliedFilters.Count - 1;
                 MediaFilter yearVal = new MediaFilter();
                 foreach (MediaFilter filterCurr in  _appliedFilters) {
                     if (filterCurr.Type.Equals(FilterTypeEnum.Year)) {
@@ -2118,8 +2112,7 @@ namespace ClipShowShell.Code {
                         lengthWork = ((int)timeDuration.TotalMinutes).ToString();
                     }                            
 
-                    String lengthStr = String.Format("|{0} {1}", lengthWork, lengthSegment);
-                    return lengthStr;
+                    return String.Format("|{0} {1}", lengthWork, lengthSegment);
                 }
             }
         }

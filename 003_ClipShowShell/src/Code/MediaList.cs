@@ -27,8 +27,7 @@ namespace ClipShowShell.Code
 		protected override void OnRequestItem(int index, ItemRequestCallback callback)
 		{
             // Each request wraps the stored metadata in a new MediaListItem.
-            MediaListItem newitem = new MediaListItem(this, index, _sourceList);
-			callback(this, index, newitem);
+			callback(this, index, new MediaListItem(this, index, _sourceList));
 		}
 	}
 }

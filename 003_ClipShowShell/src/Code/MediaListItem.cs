@@ -106,9 +106,8 @@ namespace ClipShowShell.Code
 
 		internal static Brush GetBrushBackground()
 		{
-			var rand = s_backgroundRandom;
 			// Picks one of four background colours at random for each placeholder.
-			switch (rand.Next(1, 5))
+			switch (s_backgroundRandom.Next(1, 5))
 			{
 				case 1:
 					return Brushes.SteelBlue;
