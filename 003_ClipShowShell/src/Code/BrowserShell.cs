@@ -830,7 +830,7 @@ namespace ClipShowShell.Code {
                 int currentLength = (int)current.CommandLength;
 
                 if (_dropdownPlaylist) {
-                    if (currentLength == 0) {
+                    if (current.CommandLength.Equals(ClipLengths.All)) {
                         try
                         {
                             DialogResult response = AddInHost.Current.MediaCenterEnvironment.Dialog("Save this playlist?", "Playlist options", DialogButtons.Yes | DialogButtons.No | DialogButtons.Cancel, 30000, true);
