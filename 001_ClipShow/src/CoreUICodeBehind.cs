@@ -363,7 +363,7 @@ namespace ClipShow
                 currentStream.ClipLength = MediaClipLengths.ReallyLong;
                 currentStream.Name = "All Video";
 
-                ArrayListDataSet weakSource = new ArrayListDataSet();
+                ArrayListDataSet allClips = new ArrayListDataSet();
                 foreach (ClipShowContent mediaLibrary in MediaLibraries.Options)
                 {
                     foreach (MediaMetaData item in mediaLibrary.MediaItems)
@@ -372,17 +372,17 @@ namespace ClipShow
                         // rule.
                         if (!item.Title.Equals("N/A"))
                         {
-                            weakSource.Add(item);
+                            allClips.Add(item);
                         }
                     }
                 }
                 // The seed is the current tick count cast to int, so pages built within the same
                 // tick get the same order.
                 Random generator = new Random((int)DateTime.Now.Ticks);
-                RandomizeArrayListDataSet(weakSource, generator);
+                RandomizeArrayListDataSet(allClips, generator);
 
                 MediaPlayCodeBehind newPage = new MediaPlayCodeBehind();
-                newPage.VideoMetaData3 = AddItems(weakSource);
+                newPage.VideoMetaData3 = AddItems(allClips);
                 newPage.CurrentChannel = currentStream;
 
                 ArrayListDataSet temp = new ArrayListDataSet();
@@ -455,19 +455,19 @@ namespace ClipShow
                     vTile.MediaItems.Add(sourceItem);
                     vSnagTiles.Add(vTile);
                 }
-                PreviewChannelItem boss = new PreviewChannelItem();
-                boss.Name = "All snags";
+                PreviewChannelItem allSnagsTile = new PreviewChannelItem();
+                allSnagsTile.Name = "All snags";
                 // MediaItems[0] requires at least one snagged clip; an empty snag library throws
                 // here. BuildLibraryOptions only adds the snag library when it has items.
                 MediaMetaData firstSnag = (MediaMetaData)libraryItem.MediaItems[0];
-                boss.ThumbnailUrl = firstSnag.ThumbnailUrl;
+                allSnagsTile.ThumbnailUrl = firstSnag.ThumbnailUrl;
                 // The summary tile's count is the sum of all per-clip snag counts. For example,
                 // clips with 2 and 3 snags give an "All snags" count of 5.
-                boss.Count = totalSnags;
-                boss.Thumbnail = new Image(BuildImagePath(firstSnag.ThumbnailUrl));
-                boss.Keywords = "ALL";
-                boss.MediaItems.Add(firstSnag);
-                vSnagTiles.Add(boss);
+                allSnagsTile.Count = totalSnags;
+                allSnagsTile.Thumbnail = new Image(BuildImagePath(firstSnag.ThumbnailUrl));
+                allSnagsTile.Keywords = "ALL";
+                allSnagsTile.MediaItems.Add(firstSnag);
+                vSnagTiles.Add(allSnagsTile);
 
                 IComparer vComparer = new PciComparer();
                 vSnagTiles.Sort(vComparer);
@@ -522,18 +522,18 @@ namespace ClipShow
             string retValue = "";
             if (_usedThumbs.Count > 0)
             {
-                Boolean isAlreadyUsed = false;
+                Boolean foundUnusedThumb = false;
                 foreach (ClipItem item in source.Items)
                 {
                     if (!_usedThumbs.ContainsKey(item.ThumbnailUrl))
                     {
                         retValue = BuildImagePath(item.ThumbnailUrl);
                         _usedThumbs.Add(item.ThumbnailUrl, retValue);
-                        isAlreadyUsed = true;
+                        foundUnusedThumb = true;
                         break;
                     }
                 }
-                if (!isAlreadyUsed)
+                if (!foundUnusedThumb)
                 {
                     ClipItem firstCollectionItem = (ClipItem)source.Items[0];
                     retValue = BuildImagePath(firstCollectionItem.ThumbnailUrl);
@@ -674,16 +674,16 @@ namespace ClipShow
                         vTile.MediaItems.Add(sourceItem);
                         vSnagTiles.Add(vTile);
                     }
-                    PreviewChannelItem boss = new PreviewChannelItem();
-                    boss.Name = "All snags";
+                    PreviewChannelItem allSnagsTile = new PreviewChannelItem();
+                    allSnagsTile.Name = "All snags";
                     // Requires the stored snag collection to have at least one clip.
                     MediaMetaData firstSnag = (MediaMetaData)snagCollection.MediaItems[0];
-                    boss.ThumbnailUrl = firstSnag.ThumbnailUrl;
-                    boss.Count = totalSnags;
-                    boss.Thumbnail = new Image(BuildImagePath(firstSnag.ThumbnailUrl));
-                    boss.Keywords = "ALL";
-                    boss.MediaItems.Add(firstSnag);
-                    vSnagTiles.Add(boss);
+                    allSnagsTile.ThumbnailUrl = firstSnag.ThumbnailUrl;
+                    allSnagsTile.Count = totalSnags;
+                    allSnagsTile.Thumbnail = new Image(BuildImagePath(firstSnag.ThumbnailUrl));
+                    allSnagsTile.Keywords = "ALL";
+                    allSnagsTile.MediaItems.Add(firstSnag);
+                    vSnagTiles.Add(allSnagsTile);
 
                     IComparer vComparer = new PciComparer();
                     vSnagTiles.Sort(vComparer);
@@ -731,20 +731,20 @@ namespace ClipShow
                     {
                         foreach(MediaMetaData media in content.MediaItems)
                         {
-                            string formatter = String.Format("{0}:{1}", media.CreationDateTime.Year,media.CreationDateTime.Month);
+                            string monthMarker = String.Format("{0}:{1}", media.CreationDateTime.Year,media.CreationDateTime.Month);
                             string yearMarker = media.CreationDateTime.Year.ToString();
                             // Check to see if there's already an entry
-                            if (!timelineFilter.ContainsKey(formatter))
+                            if (!timelineFilter.ContainsKey(monthMarker))
                             {
                                 TimelineMetaData months = new TimelineMetaData();
                                 months.MediaMonth = media.CreationDateTime.Month;
                                 months.MediaYear = media.CreationDateTime.Year;
                                 months.TimelineMediaItems.Add(media);
-                                timelineFilter.Add(formatter, months);
+                                timelineFilter.Add(monthMarker, months);
                             }
                             else
                             {
-                                TimelineMetaData months = timelineFilter[formatter];
+                                TimelineMetaData months = timelineFilter[monthMarker];
                                 months.TimelineMediaItems.Add(media);
                             }
                             // Do it twice for YEAR
@@ -1095,8 +1095,8 @@ namespace ClipShow
         {
             if (source.StartsWith(@"{\rtf"))
             {
-                string scrubbedArray = source.Remove(0, 5);
-                return scrubbedArray.Substring(0, scrubbedArray.Length - 1).Trim();
+                string scrubbedText = source.Remove(0, 5);
+                return scrubbedText.Substring(0, scrubbedText.Length - 1).Trim();
             }
             return source;
         }
