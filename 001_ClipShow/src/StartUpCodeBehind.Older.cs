@@ -193,7 +193,7 @@ namespace ClipShow {
                 CrawlTarget(userPicPath, "My Videos");
                 //now purge any mertas that are no longer on the hard drive
                 ClipShowContent source = _storage.GetSnagCollection();
-                ArrayList foundMetaData = new ArrayList(); 
+                ArrayList missingMetaData = new ArrayList(); 
                 if (source.MediaItems.Count > 0) {
                     ReaderStatusText = "Checking for snagged items...";
                     Reader wmvReader = new Reader();
@@ -207,14 +207,14 @@ namespace ClipShow {
                                    if (!File.Exists(s.ThumbnailUrl)) wmvReader.AddThumbNailJob(m.Url, s);
                                 }                           
                         } else {
-                            foundMetaData.Add(m);
+                            missingMetaData.Add(m);
                         }
                     }
                     // All queued thumbnail jobs run in one batch before the collection is pruned
                     // and saved.
                     wmvReader.BuildThumbnails();
                     //now purge non-existent files w/o tossing collection exceptions
-                    foreach (MediaMetaData m in foundMetaData) source.MediaItems.Remove(m);
+                    foreach (MediaMetaData m in missingMetaData) source.MediaItems.Remove(m);
                     _storage.PersistSnagCollection(source);
                 }
                 // Reached only when the crawl and the snag pass finish without a SystemException;

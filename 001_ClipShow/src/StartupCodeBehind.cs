@@ -185,13 +185,13 @@ namespace ClipShow
                 try
                 {
                     //is shortcut, resolve and check its exist
-                    string tweakedDir = wmv.GetShortCut(targetLibFile);
+                    string shortcutTarget = wmv.GetShortCut(targetLibFile);
                     mediaLibrary.ContentSourceName = Path.GetFileNameWithoutExtension(targetLibFile);
                     mediaLibrary.WatchFolders = false;
                     // A shortcut that resolves to nothing is expected to surface as
                     // ArgumentNullException, which is ignored below so that one link does not stop
                     // the rest.
-                    totalMatches.AddRange(wmv.CrawlDirectory(mediaLibrary.ContentSourceName, tweakedDir, true));
+                    totalMatches.AddRange(wmv.CrawlDirectory(mediaLibrary.ContentSourceName, shortcutTarget, true));
 
                     if (totalMatches.Count > 0)
                     {
@@ -332,17 +332,17 @@ namespace ClipShow
                 }
 
                 //*** OLD SCHOOL LIBRARY INDEXING
-                string musicLibPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyPictures);
+                string userLibPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyPictures);
                 // The shared public Videos folder on the drive that holds the user's Pictures
                 // folder, e.g. a C:\ root gives C:\Users\Public\Videos.
-                string standardVideoLibPath = string.Format(@"{0}Users\Public\Videos", Path.GetPathRoot(musicLibPath));
+                string standardVideoLibPath = string.Format(@"{0}Users\Public\Videos", Path.GetPathRoot(userLibPath));
                 // The user's Videos folder is taken from the Pictures path by replacing the word
                 // "Pictures"; if the result does not exist, that crawl is skipped.
-                musicLibPath = musicLibPath.Replace("Pictures", "Videos");
+                userLibPath = userLibPath.Replace("Pictures", "Videos");
 
-                if (System.IO.Directory.Exists(musicLibPath))
+                if (System.IO.Directory.Exists(userLibPath))
                 {
-                    CrawlTarget(musicLibPath, "Videos");
+                    CrawlTarget(userLibPath, "Videos");
                 }
                 if (System.IO.Directory.Exists(standardVideoLibPath))
                 {
@@ -450,8 +450,8 @@ namespace ClipShow
         private static void BuildTopicsAndPersist(ClipShowContent source)
         {
             Dalvatec.ClipShow.Storage st = new Dalvatec.ClipShow.Storage();
-            Dalvatec.WMVHelper.Topics oHex = new Dalvatec.WMVHelper.Topics();
-            ArrayList foundChannels = oHex.BuildTopics(source);
+            Dalvatec.WMVHelper.Topics oTopics = new Dalvatec.WMVHelper.Topics();
+            ArrayList foundChannels = oTopics.BuildTopics(source);
 
             // Drops about 15% of the topics, e.g. 20 topics gives 20 - 3 = 17.
             int topicCounterLowRange = foundChannels.Count - System.Convert.ToInt32(foundChannels.Count * .15); //wrap up tag builder at some arbitrary value above zero
@@ -473,9 +473,9 @@ namespace ClipShow
             
             if (thisCount > 0)
             {
-                foreach (Dalvatec.WMVHelper.ClipTopic ancestor in foundChannels)
+                foreach (Dalvatec.WMVHelper.ClipTopic clipTopic in foundChannels)
                 {
-                    source.KeywordItems.Add(BuildChannel(ancestor.Topic, ancestor.Keywords, ancestor.MediaCount, ancestor.ThumbnailSample));
+                    source.KeywordItems.Add(BuildChannel(clipTopic.Topic, clipTopic.Keywords, clipTopic.MediaCount, clipTopic.ThumbnailSample));
                     // Stops once only the 15% share is left to add; with 20 topics it breaks
                     // after the seventeenth one is added.
                     thisCount--;
