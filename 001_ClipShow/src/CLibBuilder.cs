@@ -278,15 +278,15 @@ namespace ClipShow
 			//take top n numbers
 			int topCount = tpcs.Count - Convert.ToInt32(tpcs.Count * 0.15);
 
-			Dalvatec.ClipShow.ClipItem _sr = new Dalvatec.ClipShow.ClipItem();
-			_sr.Count = _result.Count;
-			_sr.Keywords = "ALL";
-			_sr.Name = "All Media";
+			Dalvatec.ClipShow.ClipItem _allMedia = new Dalvatec.ClipShow.ClipItem();
+			_allMedia.Count = _result.Count;
+			_allMedia.Keywords = "ALL";
+			_allMedia.Name = "All Media";
 			 
 			Dalvatec.ClipShow.MediaMetaData mtd2 = (Dalvatec.ClipShow.MediaMetaData)sc.MediaItems[0];
-			_sr.ThumbnailUrl = mtd2.ThumbnailUrl;
+			_allMedia.ThumbnailUrl = mtd2.ThumbnailUrl;
 
-			sc.KeywordItems.Add(_sr);
+			sc.KeywordItems.Add(_allMedia);
 
 			//build the actual channel content only from top N numbers...
 			int currTopCount = tpcs.Count;

@@ -77,7 +77,7 @@ namespace ClipShow
             string key = topics.BuildSingleTopic(sourceItem);
 
             ArrayListDataSet ads = PopulateMediaLibrary();
-            ArrayListDataSet filteredTopics = new ArrayListDataSet();
+            ArrayListDataSet children = new ArrayListDataSet();
             for (int t = 0; t < ads.Count; t++)
             {
                 Dalvatec.ClipShow.MediaMetaData mmd = (Dalvatec.ClipShow.MediaMetaData)ads[t];
@@ -90,12 +90,12 @@ namespace ClipShow
                 {
                     if (CheckForKeyword(mmd, s))
                     {
-                        filteredTopics.Add(mmd);
+                        children.Add(mmd);
                         break;
                     }
                 }
             }
-            MediaLibraryItems.Options = filteredTopics;
+            MediaLibraryItems.Options = children;
         }
 
         public string ParentTitle
@@ -220,11 +220,11 @@ namespace ClipShow
             // before the first real choice.
             if(_myChosenContentItems.Options == null)
             {
-                ArrayListDataSet newItem = new ArrayListDataSet();
-                Dalvatec.ClipShow.MediaMetaData ali = new Dalvatec.ClipShow.MediaMetaData();
-                ali.Thumbnail = placeHolder;
-                newItem.Add(ali);
-                _myChosenContentItems.Options = newItem;
+                ArrayListDataSet options = new ArrayListDataSet();
+                Dalvatec.ClipShow.MediaMetaData initialMmd = new Dalvatec.ClipShow.MediaMetaData();
+                initialMmd.Thumbnail = placeHolder;
+                options.Add(initialMmd);
+                _myChosenContentItems.Options = options;
             }
         }
 

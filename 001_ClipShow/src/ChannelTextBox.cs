@@ -69,9 +69,9 @@ namespace ClipShow
         /// </summary>
         public void SaveChannel()
         {
-            Dalvatec.ClipShow.Storage oL65SS = new Dalvatec.ClipShow.Storage();
+            Dalvatec.ClipShow.Storage oStorage = new Dalvatec.ClipShow.Storage();
             // AppSettings.CreateAsx decides the save format, passed to PersistChannel.
-            oL65SS.PersistChannel(_mediaChannel, AppSettings.CreateAsx);
+            oStorage.PersistChannel(_mediaChannel, AppSettings.CreateAsx);
         }
     }
 }

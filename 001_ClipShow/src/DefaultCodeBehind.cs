@@ -147,7 +147,7 @@ namespace ClipShow {
         /// Displays big tag cloud. Overrides the default naviagatable options
         /// </summary>
         public void BuildMediaTags() {
-            ArrayListDataSet topQuery = new ArrayListDataSet();
+            ArrayListDataSet tagTiles = new ArrayListDataSet();
             // Starts at 1 so that DetermineTagSize never divides by zero when there are no "ALL"
             // items.
             long maxItems = 1;
@@ -170,7 +170,7 @@ namespace ClipShow {
 						// Tags with the same keywords across libraries are merged by adding their
 						// counts, and the size is recomputed from the merged total. Name and
 						// thumbnail come from the first library seen.
-						foreach (PreviewChannelItem pci in topQuery) {
+						foreach (PreviewChannelItem pci in tagTiles) {
 							if (pci.Keywords.Equals(i.Keywords)) {
 								pci.Count += i.Count;
 								pci.FontStyle = DetermineTagSize(pci, maxItems);
@@ -185,7 +185,7 @@ namespace ClipShow {
 						pci.Thumbnail = new Image(BuildImagePath(i.ThumbnailUrl));
 						pci.Name = i.Name;
 						pci.FontStyle = DetermineTagSize(pci, maxItems);
-							topQuery.Add(pci);
+							tagTiles.Add(pci);
 						}
 					}
 				}
@@ -193,10 +193,10 @@ namespace ClipShow {
 			}
 			// When nothing is found, the existing options are kept unchanged rather than replaced
 			// with an empty list.
-			if (topQuery.Count > 0) {
+			if (tagTiles.Count > 0) {
                 IComparer comparer = new PciComparer();
-                topQuery.Sort(comparer);
-				MediaLibraryItems.Options = topQuery;
+                tagTiles.Sort(comparer);
+				MediaLibraryItems.Options = tagTiles;
 			}
 		}
 		

@@ -213,11 +213,11 @@ namespace ClipShow
 
             _currentLibrary = cm;
             
-            ArrayList topics = cm.MediaItems;
+            ArrayList mediaItems = cm.MediaItems;
 
             ArrayListDataSet mediaLibraryItems = new ArrayListDataSet();
 
-            foreach (Dalvatec.ClipShow.MediaMetaData mmd in topics)
+            foreach (Dalvatec.ClipShow.MediaMetaData mmd in mediaItems)
             {
                 if (!mmd.Title.Equals("N/A"))
                 {
@@ -255,9 +255,9 @@ namespace ClipShow
             // so a channel needs at least one topic.
             Dalvatec.ClipShow.ClipItem channelItem = (Dalvatec.ClipShow.ClipItem)sourceChannel.Items[channelItemIndex];
 
-            Dalvatec.ClipShow.ClipShowContent topics = new Dalvatec.ClipShow.ClipShowContent();
-            topics.MediaItems.AddRange(channelItem.MediaItems);
-            return BuildChannel(channelItem.Keywords, topics);
+            Dalvatec.ClipShow.ClipShowContent content = new Dalvatec.ClipShow.ClipShowContent();
+            content.MediaItems.AddRange(channelItem.MediaItems);
+            return BuildChannel(channelItem.Keywords, content);
 
         }
 
@@ -274,10 +274,10 @@ namespace ClipShow
                 settings.XmlResolver = null;
                 XmlReader reader = XmlReader.Create(fs, settings);
 
-                Dalvatec.ClipShow.ClipShowContent topics = (Dalvatec.ClipShow.ClipShowContent)s.Deserialize(reader);
+                Dalvatec.ClipShow.ClipShowContent content = (Dalvatec.ClipShow.ClipShowContent)s.Deserialize(reader);
 
                 // The stream is closed on success and when Deserialize throws.
-                return topics;
+                return content;
             }
         }
 
@@ -442,14 +442,14 @@ namespace ClipShow
         {
             get
             {
-                int temp = _currentShowingVideoIndex + 1;
-                if (temp >= VideoMetaData.Options.Count)
+                int nextIndex = _currentShowingVideoIndex + 1;
+                if (nextIndex >= VideoMetaData.Options.Count)
                 {
-                    temp = 0;
+                    nextIndex = 0;
                 }
                 try
                 {
-                    Dalvatec.ClipShow.MediaMetaData mmd = (Dalvatec.ClipShow.MediaMetaData)VideoMetaData.Options[temp];
+                    Dalvatec.ClipShow.MediaMetaData mmd = (Dalvatec.ClipShow.MediaMetaData)VideoMetaData.Options[nextIndex];
                     return string.Format("Coming up next:{0}", GetDescriptionText(mmd, MetadataDescriptor.ItemTitle));
                 }
                 catch

@@ -864,11 +864,11 @@ namespace ClipShow
 
                 playlistChannel.Items.Add(clipItem);
 
-                ChannelTextBox mpcb = new ChannelTextBox();
-                mpcb.SourceChannel = playlistChannel;
-                mpcb.ChannelItems = this._myChosenContentItems;
+                ChannelTextBox ctb = new ChannelTextBox();
+                ctb.SourceChannel = playlistChannel;
+                ctb.ChannelItems = this._myChosenContentItems;
 
-                return mpcb;
+                return ctb;
             }
         }
 
@@ -1035,18 +1035,18 @@ namespace ClipShow
                         foreach (MediaMetaData bigMmd in snagItems.MediaItems)
                         {
                             // require new instance for MMD array list -> HTML creation causes error re: method call on MMD
-                            foreach (SnagItem snags in bigMmd.SnagList)
+                            foreach (SnagItem snag in bigMmd.SnagList)
                             {
                                 // set big (parent) mmd fields that apply to snags all
                                 MediaMetaData mmd = bigMmd.Clone();
-                                mmd.Title = String.Format("{0} ({1})", bigMmd.Title, snags.SnagName);
+                                mmd.Title = String.Format("{0} ({1})", bigMmd.Title, snag.SnagName);
 
                                 // any individual user snags type thumbnails created?
-                                if (System.IO.File.Exists(snags.ThumbnailUrl))
+                                if (System.IO.File.Exists(snag.ThumbnailUrl))
                                 {
                                     mmd.Thumbnail =
                                         new Image(
-                                        BuildImagePath(snags.ThumbnailUrl));
+                                        BuildImagePath(snag.ThumbnailUrl));
                                 }
                                 else
                                 {
@@ -1055,8 +1055,8 @@ namespace ClipShow
                                         BuildImagePath(mmd.ThumbnailUrl));
                                 }
 
-                                mmd.SnagClipLength = snags.ClipLength;
-                                mmd.SnagTimeSpan = snags.ItemTimeSpan.ToString();
+                                mmd.SnagClipLength = snag.ClipLength;
+                                mmd.SnagTimeSpan = snag.ItemTimeSpan.ToString();
                                 mmd.IsSnagItem = true;
 
                                 this._myChosenContentItems.Options.Add(mmd);
@@ -1069,17 +1069,17 @@ namespace ClipShow
                     MediaMetaData bigMmd = (MediaMetaData)itemToAdd.MediaItems[0];
                     string bigCommonTitle = bigMmd.Title; // temp for "bigMmd"
 
-                    foreach (SnagItem little in bigMmd.SnagList)
+                    foreach (SnagItem snag in bigMmd.SnagList)
                     {
                         MediaMetaData mmd = bigMmd.Clone();
-                        mmd.Title = String.Format("{0} ({1})", bigCommonTitle, little.SnagName);
+                        mmd.Title = String.Format("{0} ({1})", bigCommonTitle, snag.SnagName);
 
                         // any individual user snags type thumbnails created?
-                        if (System.IO.File.Exists(little.ThumbnailUrl))
+                        if (System.IO.File.Exists(snag.ThumbnailUrl))
                         {
                             mmd.Thumbnail =
                                 new Image(
-                                BuildImagePath(little.ThumbnailUrl));
+                                BuildImagePath(snag.ThumbnailUrl));
                         }
                         else
                         {
@@ -1088,8 +1088,8 @@ namespace ClipShow
                                 BuildImagePath(mmd.ThumbnailUrl));
                         }
 
-                        mmd.SnagClipLength = little.ClipLength;
-                        mmd.SnagTimeSpan = little.ItemTimeSpan.ToString();
+                        mmd.SnagClipLength = snag.ClipLength;
+                        mmd.SnagTimeSpan = snag.ItemTimeSpan.ToString();
                         mmd.IsSnagItem = true;
 
                         this._myChosenContentItems.Options.Add(mmd);

@@ -134,7 +134,7 @@ namespace ClipShow
 		public static ArrayListDataSet BuildChannelFromAll(ClipItem clipItem , Choice sourceLib)
 			{
 			ArrayListDataSet	newMediaList			= new ArrayListDataSet();
-			string				originalTitle			= clipItem.Keywords;
+			string				topicKeywords			= clipItem.Keywords;
 
             foreach (ClipShowContent myCs in sourceLib.Options)                
 				{
@@ -144,7 +144,7 @@ namespace ClipShow
 					if (!mmd.Title.Equals("N/A"))
 						{							
 						// The topic "ALL" takes every item without checking keywords.
-						if (originalTitle.Equals("ALL"))
+						if (topicKeywords.Equals("ALL"))
 							{
 							// The thumbnail is set on the shared library item itself, not on a
 							// copy.
@@ -156,7 +156,7 @@ namespace ClipShow
 							// Topics list keywords separated by ';'. An item joins on its first
 							// matching keyword, and the Contains test keeps an item that appears
 							// in several libraries from being added twice.
-							foreach (string keyword in originalTitle.Split(';'))
+							foreach (string keyword in topicKeywords.Split(';'))
 								{
 								// determine membership
 								if (CoreUICodeBehind.CheckForKeyword(mmd , keyword))
