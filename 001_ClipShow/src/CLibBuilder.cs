@@ -350,8 +350,7 @@ namespace ClipShow
 		{
 			if (lmi.MediaTypes == MediaTypes.Folder)
 			{
-				ListMakerList items = lmi.Children;
-				foreach (ListMakerItem item in items)
+				foreach (ListMakerItem item in lmi.Children)
 				{
 					WriteItem(item);
 				}

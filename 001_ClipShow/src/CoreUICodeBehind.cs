@@ -877,8 +877,7 @@ namespace ClipShow
                 }
                 if (includeSnags && db.GetSnagCollection().MediaItems.Count > 0)
                 {
-                    ClipShowContent addSnags = db.GetSnagCollection();
-                    topics.Add(addSnags);
+                    topics.Add(db.GetSnagCollection());
 
                 }
             }

@@ -236,7 +236,6 @@ namespace ClipShow {
                 cc.Name = ch.Name;
                 cc.Items.Add(ch);
                 MainCodeBehind codeBehind = new MainCodeBehind();
-                ArrayListDataSet toplineChoices = new ArrayListDataSet();
                 codeBehind.VideoMetaData.Options = codeBehind.BuildChannelFromAll(ch.Keywords,MediaLibraries);
                 codeBehind.CurrentChannel = cc;
                 ArrayListDataSet temp = new ArrayListDataSet();
@@ -248,8 +247,7 @@ namespace ClipShow {
         }
         public ChannelBuilderCodeBehind ResultPageForChannelBuilder {
             get {
-                ChannelBuilderCodeBehind codeBehind = new ChannelBuilderCodeBehind();
-                return codeBehind;
+                return new ChannelBuilderCodeBehind();
             }
         }
 

@@ -54,8 +54,7 @@ namespace ClipShow
             get {
                 // Columns left over after filling full rows of six. With the eight thumbnails
                 // added here, 8 % 6 gives 2. An exact multiple of six, or an empty list, gives 0.
-                int remain = _childThumbs.Options.Count % 6;
-                return remain;
+                return _childThumbs.Options.Count % 6;
             }
         }
 

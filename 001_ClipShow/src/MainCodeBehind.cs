@@ -634,8 +634,7 @@ namespace ClipShow
         public ChannelBuilderCodeBehind BuildRelatedPage()
         {
             Dalvatec.ClipShow.MediaMetaData mmd = (Dalvatec.ClipShow.MediaMetaData)VideoMetaData.Options[_currentShowingVideoIndex];
-            ChannelBuilderCodeBehind vm = new ChannelBuilderCodeBehind(mmd);
-            return vm;
+            return new ChannelBuilderCodeBehind(mmd);
         }
 
         public void ProcessCommand(int commandIndex)

@@ -318,7 +318,7 @@ namespace ClipShow
                 // CurrentTileIndex has to point into the timeline tile list; a wrong view here
                 // causes an invalid cast or an out-of-range index.
                 PreviewChannelVItem item = 
-                    (PreviewChannelVItem)TimelineMediaLibraryItems2[CurrentTileIndex]; ;
+                    (PreviewChannelVItem)TimelineMediaLibraryItems2[CurrentTileIndex];
                
                 MediaPlayCodeBehind mpcb = new MediaPlayCodeBehind();   
 
@@ -749,8 +749,7 @@ namespace ClipShow
                     {
                         return (Image)_thumbFlips[0];
                     }
-                    Image newImage = new Image(url);
-                    return newImage;
+                    return new Image(url);
                 }
                 catch
                 {

@@ -235,8 +235,7 @@ namespace ClipShow
             System.Data.OleDb.OleDbCommand cmd = new System.Data.OleDb.OleDbCommand();
             cmd.Connection = _connection;
             cmd.CommandText = query;
-            OleDbDataReader record = cmd.ExecuteReader();
-            return record;
+            return cmd.ExecuteReader();
         }
         
         /// <summary>
