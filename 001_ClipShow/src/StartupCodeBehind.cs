@@ -157,10 +157,10 @@ namespace ClipShow
                 _thread.Priority = ThreadPriority.Normal;
                 _thread.Start();  
             }
-            catch(SystemException sex)
+            catch(SystemException ex)
             {
                 // The dialog times out after 30000 ms so startup is not left waiting on the user.
-                AddInHost.Current.MediaCenterEnvironment.Dialog(sex.Message, "clipShow Crawl Exception", Microsoft.MediaCenter.DialogButtons.Ok, 30000, false);
+                AddInHost.Current.MediaCenterEnvironment.Dialog(ex.Message, "clipShow Crawl Exception", Microsoft.MediaCenter.DialogButtons.Ok, 30000, false);
             }
         }
 
@@ -209,10 +209,10 @@ namespace ClipShow
                 {
                     //no action required
                 }
-                catch (SystemException xse)
+                catch (SystemException ex)
                 {
                     // Any other failure is logged and the loop moves on to the next shortcut.
-                    EventLog.WriteEntry("clipShow.StartUpCodeBehind.CrawlTarget", xse.Message);
+                    EventLog.WriteEntry("clipShow.StartUpCodeBehind.CrawlTarget", ex.Message);
                 }
             }
         }
@@ -293,15 +293,15 @@ namespace ClipShow
                         {
                             // ItemUrl is a file URI, so LocalPath is needed to get a normal file
                             // system path.
-                            Uri z = new Uri(reader.GetString(0));
-                            ReaderStatusText = string.Format("Indexing '{0}'...", Path.GetFileName(z.LocalPath));
+                            Uri itemUri = new Uri(reader.GetString(0));
+                            ReaderStatusText = string.Format("Indexing '{0}'...", Path.GetFileName(itemUri.LocalPath));
                             if (targetType.Equals("*.dvr-ms"))
                             {
-                                csmDVR.MediaItems.Add(oHelper.GetInfo(z.LocalPath));
+                                csmDVR.MediaItems.Add(oHelper.GetInfo(itemUri.LocalPath));
                             }
                             else
                             {
-                                csm.MediaItems.Add(oHelper.GetInfo(z.LocalPath));
+                                csm.MediaItems.Add(oHelper.GetInfo(itemUri.LocalPath));
                             }
                         }
                         reader.Close();
@@ -316,17 +316,17 @@ namespace ClipShow
                     if (csm.MediaItems.Count > 0) BuildTopicsAndPersist(csm);
                     if (csmDVR.MediaItems.Count > 0) BuildTopicsAndPersist(csmDVR);
                 }
-                catch (SystemException xsex)
+                catch (SystemException ex)
                 {
                     // Writing to the event log can itself fail, for example when the source cannot
                     // be registered; the dialog is the fallback.
                     try
                     {
-                        EventLog.WriteEntry("clipShow.StartUpCodeBehind.StartCrawlThread(WindowsSearch)", xsex.Message);
+                        EventLog.WriteEntry("clipShow.StartUpCodeBehind.StartCrawlThread(WindowsSearch)", ex.Message);
                     }
                     catch
                     {
-                        this.ShowDialog("clipShow crawl exception", xsex.Message, true);
+                        this.ShowDialog("clipShow crawl exception", ex.Message, true);
                     }
                 }
 
@@ -423,15 +423,15 @@ namespace ClipShow
                 }
                 #endregion
             }
-            catch(SystemException sxe2)
+            catch(SystemException ex)
             {
                 try
                 {
-                    EventLog.WriteEntry("clipShow.Startup.StartCrawlThread", sxe2.Message);
+                    EventLog.WriteEntry("clipShow.Startup.StartCrawlThread", ex.Message);
                 }
                 catch
                 {
-                    this.ShowDialog("clipShow crawl exception", sxe2.Message, true);
+                    this.ShowDialog("clipShow crawl exception", ex.Message, true);
                 }
             }
             finally
