@@ -406,7 +406,7 @@ namespace ClipShow
                     if (start < end)
                     {
                         int clipStart = rand.Next(start, end);
-                        TimeSpan ts = new TimeSpan(clipStart * NOTIFY_TIMER);
+                        TimeSpan ts = new TimeSpan((long)clipStart * NOTIFY_TIMER);
                         // The start is remembered so that Snag (command 4) can save the position
                         // actually playing.
                         _lastStartPosition = ts;

@@ -32,6 +32,9 @@ namespace ClipShow.Tests
             main.ProcessCommand(2);
             Assert.Equal("Play clip is Short", main.ToplineStatus);
             Assert.InRange(main.Skip.TotalMilliseconds, 1, Sunset.Duration - 30000);
+            ((MediaMetaData)main.VideoMetaData.Options[0]).Duration = 360000;
+            for (int read = 0; read < 20; read++)
+                Assert.InRange(main.Skip.TotalMilliseconds, 1, 360000 - 30000);
             main.ProcessCommand(0);
             main.ProcessCommand(6);
             Assert.Equal(new[] { "GoToFullScreen", "CloseApplication" }, AddInHost.Current.Record.Where(l => !l.StartsWith("Dialog")));
